@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+
+namespace Cross.Master5
+{
+    /// <summary>
+    /// Equality comparer for LIUID strings
+    /// </summary>
+    public sealed class LiuidStringEqualityComparer : EqualityComparer<string>
+    {
+        private const int Multiplier = 89;
+
+        public override bool Equals(string x, string y)
+        {
+            // A null or empty x counts as equal to anything, so this comparison is not symmetric.
+            return string.IsNullOrEmpty(x) || x.Equals(y);
+        }
+
+        public override int GetHashCode(string obj)
+        {
+            var prime = 0;
+
+            if(obj == null)
+            {
+                return 0;
+            }
+
+            var count = obj.Length;
+
+            if(count <= 0)
+            {
+                return prime;
+            }
+
+            var first = obj[0];
+            var last = obj[count - 1];
+            // The hash uses only the first and last characters and the length, e.g. "ab" gives 89
+            // * (97 + 2) + 98 + 2 = 8911.
+            var first2 = first + count;
+
+            prime = Multiplier * first2 + last + count;
+            return prime;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welvalia.Sculi.Framework
+{
+	/// <summary>
+	/// The bool result reports whether loading succeeded.
+	/// </summary>
+	public delegate bool LoadDelegate();
+}

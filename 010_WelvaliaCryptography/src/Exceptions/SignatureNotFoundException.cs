@@ -1,0 +1,45 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.Serialization;
+using Welvalia.Aspects;
+
+namespace Welvalia.Cryptography.Exceptions
+{
+    /// <summary>
+    /// Exception thrown if the XML signature to verify is missing.
+    /// </summary>
+    [Serializable]
+    [ExcludeFromCodeCoverage]
+    public class SignatureNotFoundException : Exception
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SignatureNotFoundException"/> class.
+        /// </summary>
+        public SignatureNotFoundException()
+            : this(string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SignatureNotFoundException"/> class.
+        /// </summary>
+        /// <param name="message">
+        /// The error message that explains the reason for the exception.
+        /// </param>
+        public SignatureNotFoundException(
+            [NullParameterCheckAspect] string message) : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SignatureNotFoundException"/> class.
+        /// </summary>
+        /// <param name="info">The <see cref="SerializationInfo" /> that holds the serialized object data about the exception being thrown.</param>
+        /// <param name="context">The <see cref="StreamingContext" /> that contains contextual information about the source or destination.</param>
+        protected SignatureNotFoundException(
+            [NullParameterCheckAspect] SerializationInfo info,
+            [NullParameterCheckAspect] StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Welvalia.Identity;
+
+using Contracts;
+
+/// <summary>
+/// Welvalia unique identification pattern defintion.
+/// </summary>
+public class Liuip : IdentifierBase<IQualifierRange>
+{
+}

@@ -1,0 +1,11 @@
+using Welvalia.MCom.MComSculi.Connection;
+using System.Runtime.InteropServices;
+
+namespace Welvalia.MCom.MComSculi.Impl.Connection
+{
+    /// <summary>
+    /// Reports each state change together with any error.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    public delegate void MonitorStateChangedEvent(MComSculiConnectionState state, IMComSculiRunTimeError error);
+}

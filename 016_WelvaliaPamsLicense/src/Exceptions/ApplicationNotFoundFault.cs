@@ -1,0 +1,20 @@
+using Welvalia.Contracts.Attribute;
+
+namespace Welvalia.Pams.License.Exceptions
+{
+    /// <summary>
+    /// Fault contract sent to WCF clients when the requested application is unknown.
+    /// </summary>
+    [System.Runtime.Serialization.DataContract]
+    public class ApplicationNotFoundFault
+    {
+        /// <summary>
+        /// Both members are data members, so renaming them changes the wire contract.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember]
+        public string Details { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string ExceptionType { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welvalia.Pams.License
+{
+    public class IdentityBase
+    {
+    }
+}

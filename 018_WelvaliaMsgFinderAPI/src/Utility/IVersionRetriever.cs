@@ -1,0 +1,15 @@
+using System.Data.SqlClient;
+using Welvalia.MsgFinder.External.DataProvider;
+
+namespace Welvalia.MsgFinder.API.Utility
+
+{
+    public interface IVersionRetriever
+    {
+        /// <summary>
+        /// Reports the application and database versions as strings.
+        /// </summary>
+        string GetApplicationVersion();
+        string GetDatabaseVersion();
+    }
+}

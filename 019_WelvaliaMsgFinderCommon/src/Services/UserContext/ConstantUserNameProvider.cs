@@ -1,0 +1,12 @@
+namespace Welvalia.MsgFinder.Common.Services.UserContext
+{
+    public class ConstantUserNameProvider : IUserNameProvider
+    {
+        public string UserName { get; }
+
+        public ConstantUserNameProvider(string userName)
+        {
+            UserName = userName;
+        }
+    }
+}
