@@ -100,3 +100,13 @@ public class ConversionEventHandler : ITypeLibExporterNotifySink
     }//end-ResolveRef
 
 }//end-subClass
+
+/// <summary>
+/// The type library's ICreateTypeLib COM interface; its first nine methods are skipped, only SaveAllChanges is called.
+/// </summary>
+[ComImport, Guid("00020406-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+public interface UCOMICreateITypeLib
+{
+    void _VtblGap1_9();
+    void SaveAllChanges();
+}

@@ -38,18 +38,16 @@ namespace Welvalia.Contracts.OneOf
     public class Option<TValue> : OneOfBase<TValue, Types.None>
     {
         /// <summary>
-        /// Tag 0 marks the value case, which HasResult reads through IsT0; the None slot stays
-        /// default.
+        /// The value case, which HasResult reads through IsT0.
         /// </summary>
-        private Option(TValue value) : base(0, value, default(Types.None))
+        private Option(TValue value) : base(OneOf<TValue, Types.None>.FromT0(value))
         {
         }
 
         /// <summary>
-        /// Tag 1 marks the empty case, which IsEmpty reads through IsT1; the value slot holds
-        /// default(TValue), so it must not be read as a result.
+        /// The empty case, which IsEmpty reads through IsT1; it holds no value to be read as a result.
         /// </summary>
-        private Option(Types.None none) : base(1, default(TValue), none)
+        private Option(Types.None none) : base(OneOf<TValue, Types.None>.FromT1(none))
         {
         }
 
