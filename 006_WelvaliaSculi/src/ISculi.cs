@@ -10,12 +10,10 @@ namespace Welvalia.Sculi
     /// <summary>
     /// This ComImport interface must match the host's COM type library. The Guid and every DispId
     /// have to stay as declared. Members must also keep their order, because the runtime binds
-    /// calls by that layout. TypeIdentifier marks the type as an interop type that can be matched
-    /// by type equivalence.
+    /// calls by that layout.
     /// </summary>
     [ComImport()]
     [Guid("C8841217-25AD-459E-9DB0-071861602D1C")]
-    [TypeIdentifier()]
     public interface ISculi
     {
         /// <summary>
@@ -66,6 +64,21 @@ namespace Welvalia.Sculi
         [DispId(165 /* 0xa5 */)]
         [return: MarshalAs(UnmanagedType.Interface)]
         ISculiPlugin CreatePlugin(
+            [In()] [MarshalAs(UnmanagedType.BStr)] string FactoryIdentifier
+        );
+
+        /// <summary>
+        /// Called by a plug-in's Boot to hand its factory to the host.
+        /// </summary>
+        void RegisterPluginFactory(
+            [In()] [MarshalAs(UnmanagedType.Interface)] ISculiPluginFactory PluginFactory
+        );
+
+        /// <summary>
+        /// The plug-in the host already holds for the factory, or null.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.Interface)]
+        ISculiPlugin GetPluginFromFactory(
             [In()] [MarshalAs(UnmanagedType.BStr)] string FactoryIdentifier
         );
     }

@@ -7,7 +7,7 @@ namespace Welvalia.Sculi
 	/// Extends the older offline interface with NeedContext. Save and Load are redeclared with
 	/// "new" under the same DispIds so the vtable order matches the COM definition.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("5354582C-FC0A-4B53-AFFA-EE8F0273B378")]
+	[ComImport, Guid("5354582C-FC0A-4B53-AFFA-EE8F0273B378")]
 	public interface ISculiOfflinePlugin : ISculiOfflinePlugin1
 	{
 		[DispId(100)]

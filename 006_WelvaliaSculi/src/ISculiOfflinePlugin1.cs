@@ -7,7 +7,7 @@ namespace Welvalia.Sculi
 	/// Older offline plugin contract. Streams arrive as raw IUnknown and must be queried for a
 	/// stream interface.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("CED45B11-D2EE-4891-89EC-D4CB57CFC229")]
+	[ComImport, Guid("CED45B11-D2EE-4891-89EC-D4CB57CFC229")]
 	public interface ISculiOfflinePlugin1
 	{
 		[DispId(100)]

@@ -7,7 +7,7 @@ namespace Welvalia.Sculi
 	/// Base contract every plugin implements. The DispIds fix the dispatch layout, so never
 	/// renumber them.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("5210957D-969F-44D1-9768-95C4D5B40522")]
+	[ComImport, Guid("5210957D-969F-44D1-9768-95C4D5B40522")]
 	public interface ISculiPlugin
 	{
 		string Name

@@ -6,7 +6,7 @@ namespace Welvalia.Sculi
 	/// <summary>
 	/// Input is an untyped IUnknown, so the receiver must query it for the interface it needs.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("834FD3C3-9FEB-4FF2-BB4A-243241E7B3AE")]
+	[ComImport, Guid("834FD3C3-9FEB-4FF2-BB4A-243241E7B3AE")]
 	public interface ISculiSingleInput
 	{
 		object Input

@@ -6,7 +6,7 @@ namespace Welvalia.Sculi
 	/// <summary>
 	/// Owns the variable provider for a context and exposes the utility that works on it.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("2F8EF0DD-38F7-4352-95F9-59A3D5817EB6")]
+	[ComImport, Guid("2F8EF0DD-38F7-4352-95F9-59A3D5817EB6")]
 	public interface ISculiVariableGroupManager
 	{
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Welvalia.Sculi
 	/// <summary>
 	/// Exposes its own VariableProvider under DispId 300, separate from the group manager's.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("7F8842D7-B566-48E0-8D54-E813BC13F37B")]
+	[ComImport, Guid("7F8842D7-B566-48E0-8D54-E813BC13F37B")]
 	public interface ISculiVariablesUtility
 	{
 		ISculiVariableProvider VariableProvider

@@ -6,7 +6,7 @@ namespace Welvalia.Sculi
 	/// <summary>
 	/// ReleaseDate is a VARIANT, so callers must check its actual type before use.
 	/// </summary>
-	[ComImport, TypeIdentifier, Guid("7E295428-407B-4334-A329-98046D4195E2")]
+	[ComImport, Guid("7E295428-407B-4334-A329-98046D4195E2")]
 	public interface ISculiVersionable
 	{
 		string Copyright
