@@ -12,7 +12,7 @@ namespace Welvalia.Aspects
     /// Multicast from the assembly onto every class under the Welvalia namespace, acting as a
     /// provider that picks the sync or async lifetime aspect per type.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Assembly)]
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
     [ProvideAspectRole("Lifetime")]
     [LinesOfCodeAvoided(5)]
     [Serializable]

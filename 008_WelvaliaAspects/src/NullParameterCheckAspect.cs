@@ -19,7 +19,7 @@ namespace Welvalia.Aspects
         AspectDependencyAction.Order,
         AspectDependencyPosition.Before,
         "Lifetime")]
-    [AttributeUsage(AttributeTargets.Assembly)]
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Parameter)]
     [LinesOfCodeAvoided(3)]
     [Serializable]
     public class NullParameterCheckAspect : OnMethodBoundaryAspect

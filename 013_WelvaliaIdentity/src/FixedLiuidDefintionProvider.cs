@@ -32,17 +32,17 @@ namespace Welvalia.Identity
                     // with R in the eleventh place. Definitions without qualifiers, such as
                     // "offline" and "master4", match the bare key only.
                     KeyName = "lmb.motorecu",
-                    Qualifiers = s + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + R + ":" + D
+                    Qualifiers = (LiuipExpression)s + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + D + ":" + R + ":" + D
                 },
                 new LiuidDefinition
                 {
                     KeyName = "PME1.ID",
-                    Qualifiers = s + ":" + s + ":" + s + ":" + D + ":" + s + ":" + s + ":" + D + ":" + D + ":" + s + ":" + s
+                    Qualifiers = (LiuipExpression)s + ":" + s + ":" + s + ":" + D + ":" + s + ":" + s + ":" + D + ":" + D + ":" + s + ":" + s
                 },
                 new LiuidDefinition
                 {
                     KeyName = "PME1.ID2",
-                    Qualifiers = s + ":" + s + ":" + s + ":" + s + ":" + s + ":" + D + ":" + s + ":" + s + ":" + D + ":" + D + ":" + s + ":" + s
+                    Qualifiers = (LiuipExpression)s + ":" + s + ":" + s + ":" + s + ":" + s + ":" + D + ":" + s + ":" + s + ":" + D + ":" + D + ":" + s + ":" + s
                 },
                 new LiuidDefinition
                 {
@@ -65,12 +65,12 @@ namespace Welvalia.Identity
                 new LiuidDefinition
                 {
                     KeyName = "Object.Ref",
-                    Qualifiers = s + ":" + s + ":" + s + ":" + s + ":" + S
+                    Qualifiers = (LiuipExpression)s + ":" + s + ":" + s + ":" + s + ":" + S
                 },
                 new LiuidDefinition
                 {
                     KeyName = "Lioba",
-                    Qualifiers = D + ":" + D + ":" + D + ":" + D
+                    Qualifiers = (LiuipExpression)D + ":" + D + ":" + D + ":" + D
                 },
             };
     }

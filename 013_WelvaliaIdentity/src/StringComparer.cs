@@ -91,6 +91,22 @@ namespace Welvalia.Identity
         }
     }
 
+    [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1402:File may only contain a single type", Justification = "All about string comparing")]
+    public class PreferAlphaComparer : DictComparer
+    {
+        /// <summary>
+        /// The order of <see cref="DefaultAlphaComparer"/> with the letters ranked before the digits.
+        /// </summary>
+        private static readonly Dictionary<char, int> Order = "AaBbCcDdEeFfGgHhIiJjKkLlMmNnOoPpQqRrSsTtUuVvWwXxYyZz0123456789"
+            .Select((character, index) => new { character, index })
+            .ToDictionary(entry => entry.character, entry => entry.index);
+
+        public PreferAlphaComparer()
+            : base(Order)
+        {
+        }
+    }
+
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1402:FileMayOnlyContainASingleClass", Justification = "All about string comparing")]
     public abstract class DictComparer : IComparer<string>
     {
