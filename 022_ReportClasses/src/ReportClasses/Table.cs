@@ -163,8 +163,8 @@ namespace ReportClasses
                     return (DevExpress.XtraPrinting.TextAlignment)2048;
                 case 4096:
                     return (DevExpress.XtraPrinting.TextAlignment)4096;
-                case 8096:
-                    return (DevExpress.XtraPrinting.TextAlignment)8096;
+                case 8192:
+                    return (DevExpress.XtraPrinting.TextAlignment)8192;
                 default:
                     return DevExpress.XtraPrinting.TextAlignment.MiddleLeft;
             }

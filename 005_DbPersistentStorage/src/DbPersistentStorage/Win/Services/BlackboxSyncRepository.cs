@@ -242,16 +242,16 @@ namespace DbPersistentStorage.Win.Services
         {
             switch ( flagType )
             {
-                case DataStatusFlagEnum.ClientDeletedFlag:
+                case DataStatusFlagEnum.IsDeletedOnClient:
                     element.IsDeletedOnClient = true;
                     break;
-                case DataStatusFlagEnum.MasterDeletedFlag:
+                case DataStatusFlagEnum.IsDeletedOnMaster:
                     element.IsDeletedOnMaster = true;
                     break;
-                case DataStatusFlagEnum.IsMasterDeletionRequestedFlag:
+                case DataStatusFlagEnum.IsMasterDeletionRequested:
                     element.IsMasterDeletionRequested = true;
                     break;
-                case DataStatusFlagEnum.SyncWithCloudFlag:
+                case DataStatusFlagEnum.IsSyncWithCloud:
                     element.IsSyncWithCloud = true;
                     break;
                 default:

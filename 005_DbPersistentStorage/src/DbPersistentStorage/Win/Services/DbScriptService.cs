@@ -70,7 +70,7 @@ namespace DbPersistentStorage.Win.Services
     }
 
     /// <summary>
-    /// Removes CR and LF without putting a space in their place, then splits on every ';'. Empty
+    /// Removes CR, turns LF into a space and trims the ends, then splits on every ';'. Empty
     /// pieces, such as the one after a trailing ';', are dropped, so an empty script runs no
     /// statements.
     /// </summary>
@@ -78,7 +78,8 @@ namespace DbPersistentStorage.Win.Services
     {
       return scriptText
              .Replace("\r", string.Empty)
-             .Replace("\n", string.Empty)
+             .Replace("\n", " ")
+             .Trim()
              .Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
     }
 

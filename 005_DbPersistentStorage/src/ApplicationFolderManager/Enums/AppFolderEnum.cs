@@ -1,0 +1,7 @@
+namespace ApplicationFolderManager.Enums
+{
+    public enum AppFolderEnum
+    {
+        Database
+    }
+}

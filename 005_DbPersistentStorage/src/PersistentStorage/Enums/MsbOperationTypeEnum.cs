@@ -1,0 +1,8 @@
+namespace PersistentStorage.Enums
+{
+    public enum MsbOperationTypeEnum
+    {
+        Backup,
+        Recovery
+    }
+}
