@@ -446,6 +446,8 @@ namespace Welvalia.Sculi
         vsValid = 3,
         vsExisting = 4,
         vsVolatile = 5,
+        vsWriteSucceeded = 6,
+        vsWriteFailed = 7,
     }
 
     [Guid("22CC54D5-1BF5-40C1-A855-5AAA9DC95F31")]

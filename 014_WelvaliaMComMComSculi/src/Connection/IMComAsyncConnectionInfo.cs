@@ -6,7 +6,6 @@ using Welvalia.MCom.MComSculi.Impl.Connection;
 using Welvalia.MCom.MComSculi.Impl.Utility;
 using Welvalia.MCom.SpsMonitoring.Connection;
 using System.Runtime.InteropServices;
-using Welvalia.Logger;
 using Welvalia.MCom.SpsMonitoring.Connection.ConnectionInfo;
 
 namespace Welvalia.MCom.MComSculi.Connection

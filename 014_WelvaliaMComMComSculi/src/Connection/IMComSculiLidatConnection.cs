@@ -5,10 +5,8 @@ using Welvalia.MCom.MComSculi.Impl.Connection;
 using Welvalia.MCom.MComSculi.Impl.Utility;
 using Welvalia.MCom.SpsMonitoring.Connection;
 using System.Net.Sockets;
-using Welvalia.Logger;
 using Welvalia.MCom.SpsMonitoring.Lidat.OpenId;
 using Welvalia.MCom.SpsMonitoring.Lidat;
-using Welvalia.MCom.MComSculi.Impl.Message;
 using Welvalia.MCom.MComSculi.Files;
 
 namespace Welvalia.MCom.MComSculi.Connection
@@ -39,6 +37,13 @@ namespace Welvalia.MCom.MComSculi.Connection
         void SetGetMachinesListener(int callbackPointer);
 
         void SetGetModemsListener(int callbackPointer);
+
+        /// <summary>
+        /// Managed delegate overloads of the two integer pointer registrations above.
+        /// </summary>
+        void SetGetMachinesListener(Impl.Connection.SetGetLidatMachinesEvent callback);
+
+        void SetGetModemsListener(Impl.Connection.SetGetLidatModemsEvent callback);
 
         void SetGetDevicesCancelledListener(int callbackPointer);
 

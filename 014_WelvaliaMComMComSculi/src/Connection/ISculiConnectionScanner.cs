@@ -4,7 +4,6 @@ using Welvalia.MCom.SpsMonitoring.Connection;
 using Welvalia.MCom.MComSculi.Impl.Connection;
 using Welvalia.MCom.MComSculi.Impl.Utility;
 using System.Runtime.InteropServices;
-using Welvalia.Logger;
 
 namespace Welvalia.MCom.MComSculi.Connection
 {
@@ -25,6 +24,13 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Called once scanning ends, with no arguments.
         /// </summary>
         void SetPortConnectionScannerFinishEventListener(int callbackPointer);
+
+        /// <summary>
+        /// Managed delegate overloads of the two integer pointer registrations above.
+        /// </summary>
+        void SetPortConnectionScannerEventListener(Impl.Connection.SculiConnectionDeviceEvent callback);
+
+        void SetPortConnectionScannerFinishEventListener(Impl.Connection.PortScannerFinishEvent callback);
 
         /// <summary>
         /// Scan the serial port for available controllers with the preferble baudrate.

@@ -1,6 +1,5 @@
 using System;
 using Welvalia.MCom.MComSculi.Impl.Connection;
-using Welvalia.MCom.MComSculi.Impl.Monitor;
 using System.Runtime.InteropServices;
 
 namespace Welvalia.MCom.MComSculi.Connection
@@ -60,6 +59,11 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Registration point for data received event
         /// </summary>
         void SetDataReceivedEventListener(Int32 callbackPointer);
+
+        /// <summary>
+        /// Managed delegate overload of SetDataReceivedEventListener(Int32).
+        /// </summary>
+        void SetDataReceivedEventListener(Impl.Connection.NativeCallback callback);
 
         /// <summary>
         /// Gets the access level.

@@ -3,10 +3,8 @@ using Welvalia.MCom.MComSculi.Impl.Connection;
 using Welvalia.MCom.MComSculi.Impl.Utility;
 using Welvalia.MCom.SpsMonitoring.Connection;
 using System.Runtime.InteropServices;
-using Welvalia.Logger;
 using Welvalia.MCom.SpsMonitoring.Lidat;
 using Welvalia.MCom.SpsMonitoring.Lidat.OpenId;
-using Welvalia.MCom.MComSculi.Impl.Monitor;
 
 namespace Welvalia.MCom.MComSculi.Connection
 {
@@ -129,6 +127,11 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Managed delegate overload of the integer pointer registration above.
         /// </summary>
         void SetConnectionStateChangedEventListener(SpsStateChangedEvent callbackPointer);
+
+        /// <summary>
+        /// Managed delegate overload of SetAccessCodeEventListener(Int32).
+        /// </summary>
+        void SetAccessCodeEventListener(SetAccessCodeEvent callback);
 
         /// <summary>
         /// Reports whether the controller is in emergency mode.

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Welvalia.MCom.MComSculi.Impl.Connection;
+using Welvalia.MCom.MComSculi.Impl.Utility;
 
 namespace Welvalia.MCom.MComSculi.Impl
 {

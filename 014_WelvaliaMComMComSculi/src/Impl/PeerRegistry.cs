@@ -85,12 +85,12 @@ namespace Welvalia.MCom.MComSculi.Impl
                 // The response parameter is compared as lower-case text.
                 if (errors.Contains("440000b5"))
                 {
-                    var variable = (Variable)sender;
+                    var variable = (CommunicationLayer.Impl.Variable.Variable)sender;
                     Logger.GetInstance().Error(this, "Received checksum error, outer-com-440000B5. In case of rs232 connection please check baudrate.");
                 }
                 else if (myError.Response.Result == CommandResponseResult.EscapeMissing)
                 {
-                    var variable = (Variable)sender;
+                    var variable = (CommunicationLayer.Impl.Variable.Variable)sender;
                     Logger.GetInstance().Error(this, "Received missing escape error.");
                 }
             }

@@ -29,6 +29,11 @@ namespace Welvalia.MCom.MComSculi.Messages
 
         void SetRetrieveMessagesUec3Event(int callbackPointer);
 
+        /// <summary>
+        /// Managed delegate overload of SetRetrieveMessagesUec3Event(int).
+        /// </summary>
+        void SetRetrieveMessagesUec3Event(Impl.Messages.RetrieveMessagesUec3Event callback);
+
         void SetRetrieveVersionFileUec3Event(int callbackPointer);
 
         void SetRetrieveVersionFileUec3DownloadEvent(int callbackPointer);

@@ -8,6 +8,7 @@ using System.Xml;
 using Welvalia.MCom.CommunicationLayer;
 using Welvalia.MCom.CommunicationLayer.NETFramework;
 using Welvalia.MCom.Internal;
+using Welvalia.MCom.Internal.Connection;
 using Welvalia.MCom.MComSculi.CommunicationSession;
 using Welvalia.MCom.MComSculi.Communication;
 using Welvalia.MCom.MComSculi.Connection;

@@ -22,13 +22,13 @@ namespace Welvalia.MCom.MComSculi.Impl.CommunicationSession
     public class MComSculiControllerAgent : IMComSculiControllerAgent
     {
         ControllerAgent _controllerAgent;
-        private Shadows.ControllerAgentEvent _controllerAgentEvent;
+        private ControllerAgentEvent _controllerAgentEvent;
 
         public void SetControllerAgentEventListener(int callbackPointer)
         {
             // The pointer arrives as a 32-bit int, so only addresses that fit in 32 bits can be
             // passed.
-            _controllerAgentEvent = (Shadows.ControllerAgentEvent)Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(Shadows.ControllerAgentEvent));
+            _controllerAgentEvent = (ControllerAgentEvent)Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(ControllerAgentEvent));
         }
 
         public void Trigger()
@@ -58,7 +58,7 @@ namespace Welvalia.MCom.MComSculi.Impl.CommunicationSession
             }
         }
 
-        public void SetControllerAgentEventListener(Shadows.ControllerAgentEvent callbackPointer)
+        public void SetControllerAgentEventListener(ControllerAgentEvent callbackPointer)
         {
             _controllerAgentEvent = callbackPointer;
         }

@@ -69,6 +69,16 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             }
         }
 
+        public void SetGetMachinesListener(SetGetLidatMachinesEvent callback)
+        {
+            _lidatGetMachinesEvent = callback;
+        }
+
+        public void SetGetModemsListener(SetGetLidatModemsEvent callback)
+        {
+            _lidatGetModemsEvent = callback;
+        }
+
         public void RemoveGetMachinesListener()
         {
             _lidatGetMachinesEvent = null;

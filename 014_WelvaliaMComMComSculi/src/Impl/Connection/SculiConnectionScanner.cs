@@ -44,11 +44,21 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             _portScannerFinishEvent = (PortScannerFinishEvent)Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(PortScannerFinishEvent));
         }
 
+        public void SetPortConnectionScannerEventListener(SculiConnectionDeviceEvent callback)
+        {
+            _sculiConnectionDeviceEvent = callback;
+        }
+
+        public void SetPortConnectionScannerFinishEventListener(PortScannerFinishEvent callback)
+        {
+            _portScannerFinishEvent = callback;
+        }
+
         public void ScanSerialAsync()
         {
-            // Both public scan entry points throw, so ScanSerial and ScanEthernet are only
-            // reachable from this class.
-            throw new Exception("do not run ScanSerialAsync");
+            // Both public scan entry points run their scan on a worker task; the end is reported
+            // through the finish listener.
+            Task.Factory.StartNew(ScanSerial);
         }
 
         private void ScanSerial()
@@ -256,21 +266,34 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
 
         public void ScanEthernetAsync()
         {
-            throw new Exception("do not run ScanEthernetAsync");
+            Task.Factory.StartNew(ScanEthernet);
+        }
+
+        /// <summary>
+        /// The addresses scanned, separated by ';': the setting MCOM_SCAN_ADDRESSES (environment)
+        /// or else the three controller default addresses. An address not configured is skipped.
+        /// </summary>
+        private static string ScanAddress(int index, string defaultAddress)
+        {
+            var setting = Environment.GetEnvironmentVariable("MCOM_SCAN_ADDRESSES");
+            if (setting == null)
+                return defaultAddress;
+            var addresses = setting.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            return index < addresses.Length ? addresses[index].Trim() : "";
         }
 
         private void ScanEthernet()
         {
             if (!_stopScanning)
             {
-                // Only these three fixed addresses are checked, each on port 5012.
-                IsValidControllerIpAddress("192.168.0.50");
+                // Up to three addresses are checked (ScanAddress), each on port 5012.
+                IsValidControllerIpAddress(ScanAddress(0, "192.168.0.50"));
                 if (!_stopScanning)
                 {
-                    IsValidControllerIpAddress("192.168.1.50");
+                    IsValidControllerIpAddress(ScanAddress(1, "192.168.1.50"));
                     if (!_stopScanning)
                     {
-                        IsValidControllerIpAddress("192.168.2.50");
+                        IsValidControllerIpAddress(ScanAddress(2, "192.168.2.50"));
                         ClearEvents();
                     }
                     else
@@ -295,6 +318,8 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         /// </summary>
         private void IsValidControllerIpAddress(string ip)
         {
+            if (ip.Length == 0)
+                return;
             try
             {
                 lock (_lock)

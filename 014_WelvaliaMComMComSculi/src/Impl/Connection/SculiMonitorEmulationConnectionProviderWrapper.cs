@@ -110,6 +110,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
       _dataReceivedClientEvent = (NativeCallback) Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(NativeCallback));
     }
 
+    public void SetDataReceivedEventListener(NativeCallback callback)
+    {
+      _dataReceivedClientEvent = callback;
+    }
+
     /// <summary>
     /// Sets the method that has to be invoked when the connection state changed.
     /// </summary>

@@ -127,6 +127,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             this._setAccessCodeEvent = (SetAccessCodeEvent)Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(SetAccessCodeEvent));
         }
 
+        public void SetAccessCodeEventListener(SetAccessCodeEvent callback)
+        {
+            this._setAccessCodeEvent = callback;
+        }
+
         public void SetBaudrateEventListener(int callbackPointer)
         {
             this._setBaudrateEvent = (SetBaudrateEvent)Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof(SetBaudrateEvent));

@@ -68,7 +68,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         {
             Contract.Requires(_fileProviderWrapper != null);
 
-            _fileProviderWrapper.FormatVolume(value);
+            _fileProviderWrapper.FormatVolume(_peer, value);
         }
 
         /// <summary>

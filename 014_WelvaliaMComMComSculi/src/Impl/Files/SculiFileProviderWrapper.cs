@@ -1696,6 +1696,76 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       }
     }
     
+    /// <summary>
+    /// Reads the volumes and their contents again from the controller; the lazy items are built
+    /// from what this returns.
+    /// </summary>
+    internal ISculiAsyncFileOperation ForceLoad(bool recursive)
+    {
+      SculiAsyncFileOperation asyncOperation = new SculiAsyncFileOperation();
+      try
+      {
+        var task = _communicationSession.GetFileService().RetrieveVolumesAsync();
+        task.Wait();
+        if (recursive)
+        {
+          foreach (var volume in task.Result)
+          {
+            volume.UpdateAsync().Wait();
+          }
+        }
+        asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoTerminated);
+      }
+      catch (AggregateException exception)
+      {
+        asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoUnknownError);
+        DispatchException(exception, "Could not load files from Controller.");
+      }
+      return asyncOperation;
+    }
+
+    /// <summary>
+    /// Items of this controller's file provider can be copied here while connected.
+    /// </summary>
+    internal bool AcceptCopyFrom(ISculiFileProviderItem src)
+    {
+      return Connected() && (src is SculiFileProviderFile || src is SculiFileProviderDirectory || src is SculiFileProviderItem);
+    }
+
+    internal void MountVolume(IVolume volume)
+    {
+      WriteVolumeCommand("mount " + volume.VolumeInfo.MountedOn.QualifiedPath, "Could not mount volume.");
+    }
+
+    internal void UnmountVolume(IVolume volume)
+    {
+      WriteVolumeCommand("umount " + volume.VolumeInfo.MountedOn.QualifiedPath, "Could not unmount volume.");
+    }
+
+    internal void FormatVolume(IVolume volume, TSculiFileSystemType fileSystemType)
+    {
+      string fileSystem = fileSystemType == TSculiFileSystemType.efsFAT ? "FAT" : "FAT32";
+      WriteVolumeCommand("format " + volume.VolumeInfo.MountedOn.QualifiedPath + " /fs:" + fileSystem, "Could not format volume.");
+    }
+
+    /// <summary>
+    /// Volume commands run on the controller's command line; the volume list is read again
+    /// afterwards.
+    /// </summary>
+    private void WriteVolumeCommand(string command, string message)
+    {
+      try
+      {
+        var task = _communicationSession.GetActionService().WriteActionAsync(command, true);
+        task.Wait();
+        UpdateVolumesSync();
+      }
+      catch (AggregateException exception)
+      {
+        DispatchException(exception, message);
+      }
+    }
+
     public bool Connected()
     {
       return _communicationSession.IsConnected;

@@ -123,6 +123,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
             _retrieveMessagesUec3Event = (RetrieveMessagesUec3Event) Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof (RetrieveMessagesUec3Event));
         }
 
+        public void SetRetrieveMessagesUec3Event(RetrieveMessagesUec3Event callback)
+        {
+            _retrieveMessagesUec3Event = callback;
+        }
+
         public void SetRetrieveVersionFileUec3Event(int callbackPointer)
         {
             _retrieveVersionFileUec3Event = (RetrieveVersionFileUec3Event) Marshal.GetDelegateForFunctionPointer(new IntPtr(callbackPointer), typeof (RetrieveVersionFileUec3Event));

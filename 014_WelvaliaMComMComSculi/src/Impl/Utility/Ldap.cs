@@ -16,7 +16,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Utility
         {
             try
             {
-                using (DirectoryEntry directoryEntry = new DirectoryEntry("GC://directory.example"))
+                using (DirectoryEntry directoryEntry = new DirectoryEntry(Environment.GetEnvironmentVariable("MCOM_LDAP_PATH") ?? "GC://directory.example"))
                 {
                     using (DirectorySearcher searcher = new DirectorySearcher(directoryEntry))
                     {

@@ -924,7 +924,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 			if (task.IsFaulted)
 			{
 				if (_variableProviderWrapper != null)
-					_variableProviderWrapper.HandleVariableWriteException(Identifier, new Connection.ConnectionStateChangedEventArgs(null, ConnectionState.CN_NOT_CONNECTED, new MComRuntimeError(ConnectionError.VariableWriteAccessError, task.Exception), null));
+					_variableProviderWrapper.HandleVariableWriteException(Identifier, new MCom.Connection.ConnectionStateChangedEventArgs(null, ConnectionState.CN_NOT_CONNECTED, new MComRuntimeError(ConnectionError.VariableWriteAccessError, task.Exception), null));
 			}
 		}
 
@@ -1062,7 +1062,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 			get => RangeMax;
 		}
 
-		object ISculiVariableSingle.Value { get => Value; }
+		object ISculiVariableSingle.Value { get => Value; set => Value = value; }
 		#endregion
 	}
 }
