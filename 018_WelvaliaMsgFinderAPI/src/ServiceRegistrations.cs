@@ -100,17 +100,10 @@ namespace Welvalia.MsgFinder.API
             // exactly one concrete TextProcessor for its context type.
             services.AddTransient(typeof(ITextProcessor<AdditionalInfoContext>), typeof(TextProcessor<AdditionalInfoContext>));
             services.AddTransient<IMessageTextResolver<AdditionalInfoContext>, MessageTextResolver>();
-            // The type argument is the processor class, not its interface, so consumers must
-            // request ITextProcessor<AdditionalInfoProcessor> exactly to get this registration.
-            services.AddTransient(typeof(ITextProcessor<AdditionalInfoProcessor>), typeof(TextProcessor<AdditionalInfoProcessor>));
             services.AddTransient<IAdditionalInfoProcessor, AdditionalInfoProcessor>();
             services.AddTransient<IXmlResultProvider, XmlResultProvider>();
             services.AddTransient<IContentResultFactory, ContentResultFactory>();
             services.AddTransient<IXmlService, XmlService>();
-            // This transient registration comes after the singleton one for the same interface, so
-            // resolving a single IHttpContextAccessor returns this later registration, while
-            // resolving all of them yields both.
-            services.AddTransient<IHttpContextAccessor, HttpContextAccessor>();
             services.AddTransient<IUserSearcher, UserSearcher>();
             services.AddTransient<IUILanguagesService, UILanguagesService>();
 

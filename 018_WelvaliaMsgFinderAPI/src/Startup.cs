@@ -15,7 +15,7 @@ using Welvalia.MsgFinder.Common.Constants;
 using Welvalia.MsgFinder.Common.Model.DataObjects;
 using Welvalia.MsgFinder.External;
 using Newtonsoft.Json.Serialization;
-using Swashbuckle.AspNetCore.Swagger;
+using Microsoft.OpenApi;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using System;
 using System.Collections.Generic;
@@ -54,8 +54,7 @@ namespace Welvalia.MsgFinder.API
 
             services.AddSwaggerGen(c =>
             {
-                c.SwaggerDoc("v1", new Info { Title = "MsgFinder.API", Version = "v1" });
-                c.DescribeAllEnumsAsStrings();
+                c.SwaggerDoc("v1", new OpenApiInfo { Title = "MsgFinder.API", Version = "v1" });
                 c.DescribeAllParametersInCamelCase();
                 // Generic type ids contain brackets, which are swapped here so schema ids stay
                 // plain identifiers, e.g. "ListOf...".
@@ -124,15 +123,15 @@ namespace Welvalia.MsgFinder.API
                 PolicyHelper.AddPermissionPolicies(
                     options,
                     Permission.ModifyMessages,
-                    Permission.Import,
-                    Permission.Statistics,
-                    Permission.ModifyAuxiliaryText,
-                    Permission.WriteOperatingManual,
-                    Permission.WriteFanAndLubeTables,
-                    Permission.ModifyFanAndLubeTables,
-                    Permission.WriteAuxiliaryText,
-                    Permission.WriteClassic,
-                    Permission.ManageHelpResources);
+                    Permission.PerformImports,
+                    Permission.PerformExports,
+                    Permission.ModifyTips,
+                    Permission.ModifyExportTemplates,
+                    Permission.ViewTips,
+                    Permission.SearchTips,
+                    Permission.Administrate,
+                    Permission.DeleteEntities,
+                    Permission.PerformBulkOperations);
 
                 options.AddPolicy("ModifyMessagesAndTips", policy =>
                 {
@@ -141,19 +140,20 @@ namespace Welvalia.MsgFinder.API
                     // the same pair.
                     policy.Requirements.Add(new PermissionRequirement(
                         Permission.ModifyMessages,
-                        Permission.ModifyAuxiliaryText));
+                        Permission.ModifyTips));
                 });
                 options.AddPolicy("LinkMessagesAndTips", policy =>
                 {
                     policy.Requirements.Add(new PermissionRequirement(
                         MatchingBehaviour.Any,
                         Permission.ModifyMessages,
-                        Permission.ModifyAuxiliaryText));
+                        Permission.ModifyTips));
                 });
             });            
 
             services.AddMvc(options =>
             {
+                options.EnableEndpointRouting = false;
                 // Durations come from the shared cache expiration times, truncated to whole
                 // seconds.
                 options.CacheProfiles.Add("ChangesRarely", new CacheProfile()
@@ -169,17 +169,16 @@ namespace Welvalia.MsgFinder.API
                     Location = ResponseCacheLocation.None,
                     NoStore = true
                 });
-                // XML formatters are added after the default JSON ones, so JSON stays the default
-                // and XML is used when the request asks for it.
-                options.InputFormatters.Add(new Microsoft.AspNetCore.Mvc.Formatters.XmlSerializerInputFormatter());
-                options.OutputFormatters.Add(new Microsoft.AspNetCore.Mvc.Formatters.XmlSerializerOutputFormatter());
             })
-            .AddJsonOptions(options =>
+            .AddNewtonsoftJson(options =>
             {
                 // Set the naming strategy, because lowerCamelCaseProperties is deprecated
                 // see: https://github.com/aspnet/Announcements/issues/194
                 options.SerializerSettings.ContractResolver = new CamelCasePropertyNamesContractResolver();
-            });
+            })
+            // XML formatters are added after the default JSON ones, so JSON stays the default
+            // and XML is used when the request asks for it.
+            .AddXmlSerializerFormatters();
 
             services.AddSingleton(Configuration);
             services.AddOptions();
@@ -201,8 +200,6 @@ namespace Welvalia.MsgFinder.API
             ILoggerFactory loggerFactory,
             IOptions<ExportOptions> exportOptions)
         {
-            loggerFactory.AddConsole(Configuration.GetSection("Logging"));
-
             if (env.IsDevelopment())
             {
                 app.UseDeveloperExceptionPage();
@@ -219,7 +216,7 @@ namespace Welvalia.MsgFinder.API
                 {
                     // Sets the document host from the incoming request, so "Try it out" targets
                     // the host the page was loaded from.
-                    c.PreSerializeFilters.Add((swaggerDoc, httpReq) => swaggerDoc.Host = httpReq.Host.Value);
+                    c.PreSerializeFilters.Add((swaggerDoc, httpReq) => swaggerDoc.Servers = new List<OpenApiServer> { new OpenApiServer { Url = $"{httpReq.Scheme}://{httpReq.Host.Value}" } });
                 });
 
                 app.UseSwaggerUI(c =>

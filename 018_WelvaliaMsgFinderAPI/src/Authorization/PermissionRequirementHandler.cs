@@ -13,7 +13,7 @@ namespace Welvalia.MsgFinder.API.Authorization
         protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, PermissionRequirement requirement)
         {
             // A user without the claim never gets Succeed, so the requirement stays unmet.
-            if(!context.User.HasClaim(claim => claim.Type == "http://company.example/msgfinder/claims/permissions"))
+            if(!context.User.HasClaim(claim => claim.Type == MsgFinderClaimTypes.Permissions))
             {
                 return Task.FromResult(0);
             }
@@ -22,7 +22,7 @@ namespace Welvalia.MsgFinder.API.Authorization
             {
                 // Single throws if the claim appears twice, and Parse throws on an unknown name;
                 // both end up in the catch below and deny access.
-                var permissions = context.User.Claims.Single(claim => claim.Type == "http://company.example/msgfinder/claims/permissions")
+                var permissions = context.User.Claims.Single(claim => claim.Type == MsgFinderClaimTypes.Permissions)
                 .Value.Split(',').Select(permissionString => (Permission)Permission.Parse(typeof(Permission), permissionString));
 
                 // Parsing is lazy and runs again for each Contains call, so a bad name throws at

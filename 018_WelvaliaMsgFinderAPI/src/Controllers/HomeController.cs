@@ -90,8 +90,8 @@ namespace Welvalia.MsgFinder.API.Controllers
 
         /// <summary>
         /// An explicit query value always wins, even when it is not a supported language. Otherwise
-        /// the request culture decides: "de" stays "de", and anything else, or no culture at all,
-        /// becomes "en".
+        /// the request culture decides: "de" becomes German, and anything else, or no culture at all,
+        /// becomes English.
         /// </summary>
         private string DetermineSessionLanguage(string sessionLanguageInQuery)
         {
@@ -104,7 +104,7 @@ namespace Welvalia.MsgFinder.API.Controllers
                 // The null-conditional chain yields null when no request culture feature is
                 // present, and null then falls through to English.
                 var language = Request.HttpContext.Features.Get<IRequestCultureFeature>()?.RequestCulture?.Culture?.TwoLetterISOLanguageName.ToLower();
-                return (language == SupportedUILanguages.de.ToString()) ? SupportedUILanguages.de.ToString() : SupportedUILanguages.en.ToString();
+                return (language == "de") ? SupportedUILanguages.German.ToString() : SupportedUILanguages.English.ToString();
             }
         }
 
@@ -140,15 +140,15 @@ namespace Welvalia.MsgFinder.API.Controllers
         public async Task<HelpResourcesDto> GetHelpResources()
         {
             // Starts with the mapped copy of the configured help resources. The manual URL is then
-            // overridden by the user's language; for any language other than en or de, the mapped
+            // overridden by the user's language; for any language other than English or German, the mapped
             // value is kept.
             var slDto = Mapper.Map<HelpResourcesDto>(HelpResources);
             var userUILanguage = await (UserPreferencesService.GetUserUILanguage(UserContextService.UserName));
-            if (userUILanguage == SupportedUILanguages.en.ToString())
+            if (userUILanguage == SupportedUILanguages.English.ToString())
             {
                 slDto.UserManualUrl = HelpResources.UserManualUrlEnglish;
             }
-            else if (userUILanguage == SupportedUILanguages.de.ToString())
+            else if (userUILanguage == SupportedUILanguages.German.ToString())
             {
                 slDto.UserManualUrl = HelpResources.UserManualUrlGerman;
             }

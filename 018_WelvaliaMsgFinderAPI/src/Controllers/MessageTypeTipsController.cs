@@ -81,11 +81,11 @@ namespace Welvalia.MsgFinder.API.Controllers
             messageTypeTipDto.LinkedLiuid = messageTypeTip.LiuidId;
             messageTypeTipDto.LinkedComponent = messageTypeTip.ComponentId;
 
-            var messageText = messageTypeTip.MessageType.MessageTexts.OrderByLanguagePreference(userUILanguage, Common.Constants.SupportedUILanguages.EN.ToString()).FirstOrDefault();
+            var messageText = messageTypeTip.MessageType.MessageTexts.OrderByLanguagePreference(userUILanguage, Common.Constants.SupportedUILanguages.English.ToString()).FirstOrDefault();
             messageTypeTipDto.MessageType.ActivationTextForSession = messageText?.ActivationText;
             messageTypeTipDto.MessageType.DeactivationTextForSession = messageText?.DeactivationText;
 
-            var tipText = messageTypeTip.Tip.TipTexts.OrderByLanguagePreference(userUILanguage, Common.Constants.SupportedUILanguages.EN.ToString()).FirstOrDefault();
+            var tipText = messageTypeTip.Tip.TipTexts.OrderByLanguagePreference(userUILanguage, Common.Constants.SupportedUILanguages.English.ToString()).FirstOrDefault();
             messageTypeTipDto.Tip.TextForSession = tipText?.Text;
 
             return messageTypeTipDto;

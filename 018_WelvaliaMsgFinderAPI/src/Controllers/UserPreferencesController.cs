@@ -69,12 +69,12 @@ namespace Welvalia.MsgFinder.API.Controllers
         {
             try
             {
-                // The named flags record that the user chose this language, as opposed to it being
-                // assigned by taxonomy.
+                // An invalid language is refused rather than replaced by the default, and a valid
+                // one overwrites the stored language.
                 await UserPreferencesService.SetUserUILanguage(userAdName: UserContextService.UserName,
-                    uiLanguageEnglishName: language,
-                    assignedByTaxonomy: false,
-                    assignedByUser: true);
+                    language: language,
+                    useDefaultOnInvalidInputLanguage: false,
+                    overwriteStoredLanguage: true);
                 return Ok();
             }
             catch (MsgFinderException)

@@ -25,7 +25,7 @@ namespace Welvalia.MsgFinder.API.Middlewares
                 && !path.StartsWithSegments("/exports")
                 && !path.StartsWithSegments("/external/v2"))
             {
-                await httpContext.Response.SendFileAsync("wwwroot\\index.html");
+                await httpContext.Response.SendFileAsync(Path.Combine("wwwroot", "index.html"));
             }
             else
             {

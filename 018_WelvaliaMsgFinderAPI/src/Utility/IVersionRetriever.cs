@@ -1,5 +1,4 @@
 using System.Data.SqlClient;
-using Welvalia.MsgFinder.External.DataProvider;
 
 namespace Welvalia.MsgFinder.API.Utility
 

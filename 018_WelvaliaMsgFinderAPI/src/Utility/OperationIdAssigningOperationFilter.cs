@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc.Controllers;
-using Swashbuckle.AspNetCore.Swagger;
+using Microsoft.OpenApi;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using System.Linq;
 using Swashbuckle.AspNetCore.Annotations;
@@ -13,10 +13,10 @@ namespace Welvalia.MsgFinder.API.Utility
         /// </summary>
         /// <param name="operation">The Swagger Operation object.</param>
         /// <param name="context">The Operation context.</param>
-        public void Apply(Operation operation, OperationFilterContext context)
+        public void Apply(OpenApiOperation operation, OperationFilterContext context)
         {
             //check if OperationId is manually set as a swagger attribute and leave it if so
-            if (context.ApiDescription.ActionAttributes().Any(a => a is SwaggerOperationAttribute))
+            if (context.ApiDescription.CustomAttributes().Any(a => a is SwaggerOperationAttribute))
                 return;
 
             // Only controller actions carry the action and controller names needed for the id.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Welvalia.MsgFinder.API.Services.Import.Importers;
 using Welvalia.MsgFinder.API.Services.Import.Importers.Messages;
 using Welvalia.MsgFinder.API.Services.Import.Importers.Tips;
@@ -35,7 +36,7 @@ namespace Welvalia.MsgFinder.API.Services.Import
                     var tipsParser = new TipsParser(parserHelper);
                     // The permission is read once when the importer is built and passed in, so the
                     // tips importer never queries the user context itself.
-                    var hasTaxonomyEditPermission = UserContextService.Permissions.Contains(Permission.TaxonomyEdit);
+                    var hasTaxonomyEditPermission = UserContextService.Permissions.Contains(Permission.ImportNewTips);
                     return new TipsImporter(tipsParser, LiMsgContext, hasTaxonomyEditPermission);
                 // Translations go through TranslationImportService, which has its own parameters
                 // and result type; reaching this factory with that type is an error.

@@ -7,14 +7,14 @@ namespace Welvalia.MsgFinder.API.Services.Language
     public class UILanguagesService : IUILanguagesService
     {
         /// <summary>
-        /// Never returns null: any name that is not a supported UI language falls back to "en".
+        /// Never returns null: any name that is not a supported UI language falls back to "English".
         /// </summary>
         public string GetUILanguageNameOrDefault(string preferredLanguageName)
         {
             var validLanguageName = GetNormalizedUILanguageName(preferredLanguageName);
             if (validLanguageName == null)
             {
-                validLanguageName = SupportedUILanguages.en.ToString();
+                validLanguageName = SupportedUILanguages.English.ToString();
             }
 
             return validLanguageName;
@@ -22,7 +22,7 @@ namespace Welvalia.MsgFinder.API.Services.Language
 
         public string GetNormalizedUILanguageName(string preferredLanguageName)
         {
-            // Returns the enum member's own spelling, so "EN" comes back as "en"; null when
+            // Returns the enum member's own spelling, so "english" comes back as "English"; null when
             // nothing matches, including for null or empty input.
             return Enum.GetNames(typeof(SupportedUILanguages))
                 .SingleOrDefault(a => string.Equals(a, preferredLanguageName, StringComparison.CurrentCultureIgnoreCase));
@@ -42,6 +42,6 @@ namespace Welvalia.MsgFinder.API.Services.Language
             return Enum.GetNames(typeof(SupportedUILanguages)).Any(a => string.Equals(a, preferredLanguageName, StringComparison.CurrentCultureIgnoreCase));
         }
 
-        public string DefaultUILanguage => SupportedUILanguages.en.ToString();
+        public string DefaultUILanguage => SupportedUILanguages.English.ToString();
     }
 }

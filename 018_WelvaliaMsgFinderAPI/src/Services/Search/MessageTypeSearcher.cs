@@ -40,9 +40,9 @@ namespace Welvalia.MsgFinder.API.Services.Search
 
             var messageTypeIdsInResults = messageTypeSearchResults.Select(a => a.Id).ToArray();
             // Preference order: the language named in the query, then the session language, then
-            // en_US; OrderByLanguagePreference picks the first available, and a null
+            // English; OrderByLanguagePreference picks the first available, and a null
             // SpecifiedLanguage just fails to match.
-            var requestedLanguages = new[] { searchQuery.SpecifiedLanguage, sessionLanguage, SupportedUILanguages.en_US.ToString() };
+            var requestedLanguages = new[] { searchQuery.SpecifiedLanguage, sessionLanguage, SupportedUILanguages.English.ToString() };
 
             await LoadRelatedMessageTexts(messageTypeIdsInResults, messageTypeSearchResults, requestedLanguages);
 

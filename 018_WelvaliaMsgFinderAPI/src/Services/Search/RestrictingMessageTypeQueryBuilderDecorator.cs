@@ -6,7 +6,7 @@ using System.Linq;
 namespace Welvalia.MsgFinder.API.Services.Search
 {
     /// <summary>
-    /// Applies to users without the AllTips permission: it checks the parsed conditions and throws
+    /// Applies to users without the SearchMessages permission: it checks the parsed conditions and throws
     /// UnauthorizedAccessException before the inner builder runs.
     /// </summary>
     public class RestrictingMessageTypeQueryBuilderDecorator : IRestrictingMessageTypeQueryBuilderDecorator
@@ -82,7 +82,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
 
         private bool IsSearchRestricted()
         {
-            return !UserContextService.Permissions.Contains(Permission.AllTips);
+            return !UserContextService.Permissions.Contains(Permission.SearchMessages);
         }
     }
 }

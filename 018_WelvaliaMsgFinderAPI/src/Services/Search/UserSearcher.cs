@@ -23,23 +23,23 @@ namespace Welvalia.MsgFinder.API.Services.Search
         }
 
         /// <summary>
-        /// Only active users are returned. Every space-separated word must appear in either the
-        /// name or the display name.
+        /// Every space-separated word must appear in either the AD name or the display name (first
+        /// and last name).
         /// </summary>
         public async Task<SearchResultSet<UserSearchResultDto>> SearchAsync(string name, int offset, int limit)
         {
-            IQueryable<TUser> query = LiMsgContext.Users.Where(x => x.IsActive);
+            IQueryable<TUser> query = LiMsgContext.Users;
 
             // Consecutive spaces produce empty terms, and Contains("") matches every row, so those
             // terms filter nothing.
             foreach (var term in name.Split(' '))
-                query = query.Where(x => x.Name.Contains(term) || x.DisplayName.Contains(term));
+                query = query.Where(x => x.AdName.Contains(term) || (x.FirstName + " " + x.LastName).Contains(term));
 
             // The count runs before paging, so it reports every match and not just the size of the
             // page.
             int total = await query.CountAsync();
 
-            var users = await query.OrderBy(x => x.Name)
+            var users = await query.OrderBy(x => x.AdName)
                 .Skip(offset)
                 .Take(limit)
                 .ToListAsync();

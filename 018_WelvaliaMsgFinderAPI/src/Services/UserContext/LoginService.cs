@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Http;
 using System.Security.Claims;
 using System.Data.Entity;
 using Welvalia.MsgFinder.Common.Model.Entities;
+using Welvalia.MsgFinder.Common.Constants;
 using Welvalia.MsgFinder.Common.Services.Authentication;
 
 namespace Welvalia.MsgFinder.API.Services.UserContext
@@ -124,8 +125,8 @@ namespace Welvalia.MsgFinder.API.Services.UserContext
         {
             var claims = new[]
             {
-                    new Claim("http://msgfinder.example/claims/name", user),
-                    new Claim("http://msgfinder.example/claims/permissions", string.Join(",", permissions))
+                    new Claim(MsgFinderClaimTypes.Name, user),
+                    new Claim(MsgFinderClaimTypes.Permissions, string.Join(",", permissions))
                 };
 
             var identity = new ClaimsIdentity(claims, global::Welvalia.MsgFinder.API.Services.UserContext.UserContextService.MsgFinderAuthenticationType);

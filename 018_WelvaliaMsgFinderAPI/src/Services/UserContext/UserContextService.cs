@@ -18,7 +18,7 @@ namespace Welvalia.MsgFinder.API.Services.UserContext
         public static readonly string PreferredLanguageCookie = $"{MsgFinderAuthenticationType}.PreferredLanguage";
         public IHttpContextAccessor HttpContextAccessor { get; }
         public IHostingEnvironment HostingEnvironment { get; }
-        private readonly Permission[] OfflinePermissions = { Permission.EditText, Permission.EditActiveTips, Permission.EditVehicleTypeFemSections, Permission.EditTipCategory, Permission.FullTipCategory, Permission.EditTips };
+        private readonly Permission[] OfflinePermissions = { Permission.SearchMessages, Permission.ViewTips, Permission.SearchTips, Permission.ViewTipTypesLevel1, Permission.ViewTipTypesLevel2, Permission.ViewTipTypesLevel3 };
         public UserContextService(IHttpContextAccessor httpContextAccessor, IHostingEnvironment hostingEnvironment)
         {
             HttpContextAccessor = httpContextAccessor;
@@ -31,7 +31,7 @@ namespace Welvalia.MsgFinder.API.Services.UserContext
             {
                 var httpContextUser = GetHttpContextUser();
                 // SingleOrDefault throws if the principal has more than one name claim.
-                return httpContextUser?.Claims.SingleOrDefault(a => a.Type == "http://msgfinder.example/claims/name")?.Value;
+                return httpContextUser?.Claims.SingleOrDefault(a => a.Type == MsgFinderClaimTypes.Name)?.Value;
             }
         }
 
@@ -40,7 +40,7 @@ namespace Welvalia.MsgFinder.API.Services.UserContext
             get
             {
                 var httpContextUser = GetHttpContextUser();
-                var loginPermissionsClaim = httpContextUser?.Claims.SingleOrDefault(a => a.Type == "http://msgfinder.example/claims/permissions");
+                var loginPermissionsClaim = httpContextUser?.Claims.SingleOrDefault(a => a.Type == MsgFinderClaimTypes.Permissions);
                 if (loginPermissionsClaim == null) return new Permission[0];
 
                 // Enum.Parse throws on a code that is not a Permission member, so an unknown
@@ -55,17 +55,17 @@ namespace Welvalia.MsgFinder.API.Services.UserContext
         }
 
         /// <summary>
-        /// Takes the highest level granted: EditTips 3, FullTipCategory 2, EditTipCategory 1, none
-        /// null. A user with EditTipCategory and EditTips gets 3.
+        /// Takes the highest level granted: ViewTipTypesLevel3 3, ViewTipTypesLevel2 2, ViewTipTypesLevel1 1, none
+        /// null. A user with ViewTipTypesLevel1 and ViewTipTypesLevel3 gets 3.
         /// </summary>
         public int? PermittedTipTypeLevel
         {
             get
             {
                 var permissions = Permissions;
-                if (permissions.Contains(Permission.EditTips)) return 3;
-                if (permissions.Contains(Permission.FullTipCategory)) return 2;
-                if (permissions.Contains(Permission.EditTipCategory)) return 1;
+                if (permissions.Contains(Permission.ViewTipTypesLevel3)) return 3;
+                if (permissions.Contains(Permission.ViewTipTypesLevel2)) return 2;
+                if (permissions.Contains(Permission.ViewTipTypesLevel1)) return 1;
                 return null;
             }
         }

@@ -50,6 +50,7 @@ namespace Welvalia.MsgFinder.Common.Model.Entities {
 		/// </summary>
 		int SaveChanges();
 		Task<int> SaveChangesAsync(CancellationToken cancellationToken);
+		Task<int> SaveChangesAsync();
 		/// <summary>
 		/// Opens the connection ahead of time, as when a transaction must span several calls.
 		/// </summary>

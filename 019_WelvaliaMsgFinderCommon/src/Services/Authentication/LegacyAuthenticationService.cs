@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Microsoft.Extensions.Configuration;
 using Welvalia.MsgFinder.Common.Constants;
 
 namespace Welvalia.MsgFinder.Common.Services.Authentication
@@ -84,7 +85,14 @@ namespace Welvalia.MsgFinder.Common.Services.Authentication
             }
         };
         
-        public const string LimsgSecret = "<LIMSG_SECRET>";
+        // The secret shared with the legacy login page is kept out of the code: it comes from the
+        // LIMSG_SECRET setting (appsettings, environment variable or command line).
+        public string LimsgSecret { get; }
+
+        public LegacyAuthenticationService(IConfiguration configuration)
+        {
+            LimsgSecret = configuration["LIMSG_SECRET"];
+        }
 
         public bool IsValid(string user, string securedEntities, string authenticityToken)
         {

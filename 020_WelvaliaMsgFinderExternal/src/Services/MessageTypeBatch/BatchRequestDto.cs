@@ -1,6 +1,4 @@
 using System.Xml.Serialization;
-using Welvalia.MsgFinder.External.Core;
-using Welvalia.MsgFinder.External.Services.TipLookup;
 
 namespace Welvalia.MsgFinder.External.Services.MessageTypeBatch
 {

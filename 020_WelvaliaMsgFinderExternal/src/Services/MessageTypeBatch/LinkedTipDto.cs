@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Welvalia.MsgFinder.External.Core;
 
 namespace Welvalia.MsgFinder.External.Services.MessageTypeBatch
 {

@@ -44,9 +44,9 @@ namespace Welvalia.MsgFinder.External.Services.MessageTypeBatch
             // add default value for requested languages
             if (batchRequestDto.Languages == null || !batchRequestDto.Languages.Any())
             {
-                // An empty or missing language list falls back to lower-cased EnUs, so the text
+                // An empty or missing language list falls back to lower-cased English, so the text
                 // lookups below always have at least one language to match.
-                batchRequestDto.Languages = new[] {SupportedUILanguages.EnUs.ToString().ToLower()};
+                batchRequestDto.Languages = new[] {SupportedUILanguages.English.ToString().ToLower()};
             }
 
             // Codes that match no stored message type are dropped, so the response can be shorter

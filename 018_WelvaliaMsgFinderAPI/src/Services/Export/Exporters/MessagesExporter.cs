@@ -31,7 +31,7 @@ namespace Welvalia.MsgFinder.API.Services.Export.Exporters
 
             // The substitution language id is passed only when UseSubstitutionLanguage is set.
             // Without it, null is passed.
-            var exportDataSet = await ExportQueryExecutor.QueryExportDataSet(exportParameters.ExportTemplate.Id, ExportEntities.MessageType | ExportEntities.MessageText | ExportEntities.Tip, exportParameters.UseSubstitutionLanguage ? exportParameters.SubstitutionLanguage?.Id : null);
+            var exportDataSet = await ExportQueryExecutor.QueryExportDataSet(exportParameters.ExportTemplate.Id, ExportEntities.MessageTypes | ExportEntities.MessageTypeTips | ExportEntities.Tips, exportParameters.UseSubstitutionLanguage ? exportParameters.SubstitutionLanguage?.Id : null);
             var exportLanguages = exportParameters.ExportTemplate.ExportTemplateLanguages.AsQueryable().Select(exportLanguage => exportLanguage.Language);
 
             foreach(var exportLanguage in exportLanguages)

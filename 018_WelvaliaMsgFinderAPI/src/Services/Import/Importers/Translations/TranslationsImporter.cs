@@ -108,7 +108,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                 // When skipped, the row is dropped silently and appears in no result list.
                 if (!importParameters.SkipMissingTranslations)
                 {
-                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.Empty);
+                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.EmptyOrMissingTranslation);
                 }
 
                 return;
@@ -119,7 +119,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
             {
                 if (!importParameters.SkipMissingItems)
                 {
-                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.Missing);
+                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.NonExistingItem);
                 }
 
                 return;
@@ -133,7 +133,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
             {
                 if (!importParameters.SkipVersionConflicts)
                 {
-                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.VersionMismatch);
+                    translationImportResult.AddConflicted(parsedMessageText, ConflictReason.SourceHigherVersion);
                 }
 
                 return;
@@ -191,7 +191,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
             {
                 if (!importParameters.SkipMissingTranslations)
                 {
-                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.Empty);
+                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.EmptyOrMissingTranslation);
                 }
 
                 return;
@@ -202,7 +202,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
             {
                 if (!importParameters.SkipMissingItems)
                 {
-                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.Missing);
+                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.NonExistingItem);
                 }
 
                 return;
@@ -216,7 +216,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
             {
                 if (!importParameters.SkipVersionConflicts)
                 {
-                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.VersionMismatch);
+                    translationImportResult.AddConflicted(parsedTipText, ConflictReason.SourceHigherVersion);
                 }
 
                 return;

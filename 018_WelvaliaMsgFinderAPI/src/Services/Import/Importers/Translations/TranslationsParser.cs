@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using Welvalia.MsgFinder.API.Services.Export.Exporters;
 using Welvalia.MsgFinder.Common.Exceptions;
 using Welvalia.MsgFinder.Common.Model.DataObjects.Translations;
-using Welvalia.MsgFinder.Common.Model.Enums;
 
 // ReSharper disable PossibleNullReferenceException
 

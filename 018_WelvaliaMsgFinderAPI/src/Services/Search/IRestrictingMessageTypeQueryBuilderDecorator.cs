@@ -1,0 +1,6 @@
+namespace Welvalia.MsgFinder.API.Services.Search
+{
+    public interface IRestrictingMessageTypeQueryBuilderDecorator : IQueryBuilder
+    {
+    }
+}
