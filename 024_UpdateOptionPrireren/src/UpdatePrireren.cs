@@ -259,9 +259,9 @@ namespace UpdateOptionPrireren
 
             else
             {
-                PrirerenConstants.Instance.PrirerenIp = "192.168.1.48";
+                PrirerenConstants.Instance.PrirerenIp = PrirerenConstants.PrirerenIpRecovery;
 
-                if (IsConnected("192.168.1.48", PrirerenConstants.Password))
+                if (IsConnected(PrirerenConstants.PrirerenIpRecovery, PrirerenConstants.Password))
                 {
                     recoveryMode = true;
                     return true;
@@ -744,6 +744,7 @@ reboot PrireRen, execute test
                     {
                         if (_prirerenConnection == null || !_prirerenConnection.IsSsh())
                         {
+                            _availableOptionsExecuting = false;
                             return new List<string>();
                         }
                     }
@@ -804,6 +805,7 @@ reboot PrireRen, execute test
                     {
                         if (_prirerenConnection == null || !_prirerenConnection.IsSsh())
                         {
+                            _availableOptionsExecuting = false;
                             return new List<KeyValuePair<string, string>>();
                         }
                     }
@@ -973,8 +975,7 @@ reboot PrireRen, execute test
         {
             _prirerenOptions.TerminalUpdateStopThread();
             _optionReportExecuting = false;
-            _errorMessage = _optionPrirerenMessage;
-            _optionPrirerenMessage = Logging.__("_timeOutForReportOption");
+            _errorMessage = Logging.__("_timeOutForReportOption");
             _timer.Enabled = false;
         }
 

@@ -137,7 +137,7 @@ namespace UpdateOptionPrireren.BusinessLayer
             UpdatePrireren.Log(Logging.__("_infoCommunicationSetUp"), false, true);
 
             _ftpPrireren.EstablishConnection(PrirerenConstants.Instance.PrirerenIp, "root",
-                PrirerenConstants.Password, _prirerenConnection.GetFtpDestDir(),
+                PrirerenConstants.RootPasswordCipher, _prirerenConnection.GetFtpDestDir(),
                 40u);
 
             if (!_ftpPrireren.connectionEstablished)

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using UpdateOptionPrireren.CommonTools;
 using UpdateOptionPrireren.Interfaces;
-using UpdateOptionPrireren.CommonTools.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using UpdateOptionPrireren.CommunicationLayer;
 
 namespace UpdateOptionPrireren.BusinessLayer

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.IO;
-using UpdateOptionPrireren.CommonTools.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using UpdateOptionPrireren.CommunicationLayer;
 using UpdateOptionPrireren.CommonTools;
 using System.Xml;
@@ -153,7 +153,7 @@ namespace UpdateOptionPrireren.BusinessLayer
                         FileStream fileStream = new FileStream(fileString, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                         FileInfo fi = new FileInfo(fileString);
-                        string fileName = fileString.Remove(0, fileString.LastIndexOf("\\") + 1);
+                        string fileName = Path.GetFileName(fileString);
                         _calculatedChecksumsDictionary.Add(fileName, Crypto.SHA1Checksum(fileStream));
                         _fileSizesDictionary.Add(fileName, fi.Length);
                         fileStream.Close();

@@ -145,7 +145,7 @@ namespace UpdateOptionPrireren.CommonTools
                 string clean_packet_payload = Regex.Replace(packet_payload, @"\r\n?|\n", "");
                 Logger.Info(clean_packet_payload);
 
-                if (clean_packet_payload.ToLower().IndexOf("liuid:", StringComparison.Ordinal) > 0)
+                if (clean_packet_payload.ToLower().IndexOf("liuid:", StringComparison.Ordinal) >= 0)
                 {
                     if (clean_packet_payload.ToLower().IndexOf(":9000/prireren/", StringComparison.Ordinal) > 0)
                     {

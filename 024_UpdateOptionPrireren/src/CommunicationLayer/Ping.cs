@@ -11,9 +11,9 @@ namespace UpdateOptionPrireren.CommunicationLayer
             
             if (bLog)
             {
-                UpdatePrireren.Log(Logging.__("_infoPingTarget"), makeLog: false, isPrintable: true);                
+                UpdatePrireren.Log(Logging.__("_infoPingTarget"), logToFileAndStdout: false, addNewLine: true);                
                 if (verbose)
-                    UpdatePrireren.Log(Logging.__("_infoEstablishingConnection"), makeLog: true, isPrintable: false);
+                    UpdatePrireren.Log(Logging.__("_infoEstablishingConnection"), logToFileAndStdout: true, addNewLine: false);
             }
 
             // Up to 10 rounds of at most TimeoutSeconds pings each, with no sleep between them.
@@ -25,7 +25,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
                 {
                     boolRes = CommunicationUtils.PingHost(target);
                     if (verbose & bLog)
-                        UpdatePrireren.Log(".", makeLog: true, isPrintable: false);
+                        UpdatePrireren.Log(".", logToFileAndStdout: true, addNewLine: false);
                 }
                 // Stops at the first successful ping. noLoop limits the check to one round.
                 if (boolRes || noLoop)
@@ -34,9 +34,9 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
             if (bLog)
             {
-                UpdatePrireren.Log("", makeLog: true, isPrintable: true);
+                UpdatePrireren.Log("", logToFileAndStdout: true, addNewLine: true);
                 string tmp = Logging.__("_infoTargetConnection") + (boolRes ? "OK" : Logging.__("_infoFailed")).ToString();
-                UpdatePrireren.Log(tmp, makeLog: false, isPrintable: true);
+                UpdatePrireren.Log(tmp, logToFileAndStdout: false, addNewLine: true);
             }
             return boolRes;
         }

@@ -5,10 +5,8 @@ using System.Threading.Tasks;
 using UpdateOptionPrireren.Interfaces;
 using UpdateOptionPrireren.CommonTools;
 using UpdateOptionPrireren.CommonTools.Core;
-using UpdateOptionPrireren.CommonTools.CustomFlow;
-using UpdateOptionPrireren.RecoveryLayer.GeneralRecovery;
-using UpdateOptionPrireren.Logic;
 using System.Threading;
+using System.Text.RegularExpressions;
 
 namespace UpdateOptionPrireren.CommunicationLayer
 {
@@ -175,8 +173,8 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
         /// <summary>
         /// The shared client is reused when it exists. If reconnecting it throws, the error is
-        /// swallowed and a fresh client and terminal replace it. A new terminal is created only on
-        /// that path.
+        /// swallowed and a fresh client and terminal replace it. A reused client whose first
+        /// connection failed gets its terminal here.
         /// </summary>
         private SshClient GetSshClient(ConnectionInfo connectionInfo)
         {
@@ -186,6 +184,8 @@ namespace UpdateOptionPrireren.CommunicationLayer
                 {
                     if (!Ssh.sshclient.IsConnected)
                         Ssh.sshclient.Connect();
+                    if (Ssh.sshTerminal == null)
+                        Ssh.sshTerminal = new SshTerminal(connectionInfo);
                     connectionEstablished = true;
                     return Ssh.sshclient;
                 }
@@ -214,7 +214,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
                 catch (Exception e)
                 {
                     Close();
-                    UpdatePrireren.Log(e.Message, makeLog: true, isPrintable: true);
+                    UpdatePrireren.Log(e.Message, logToFileAndStdout: true, addNewLine: true);
                     continue;
                 }
                 
@@ -274,7 +274,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
             if (!connectionEstablished)
             {
-                UpdatePrireren.Log(Logging.__("_errorRebootingTarget"), makeLog: true, isPrintable: true);
+                UpdatePrireren.Log(Logging.__("_errorRebootingTarget"), logToFileAndStdout: true, addNewLine: true);
                 return false;
             }
 
@@ -294,12 +294,12 @@ namespace UpdateOptionPrireren.CommunicationLayer
             }
             catch
             {
-                UpdatePrireren.Log(Logging.__("_errorRebootingTarget"), makeLog: true, isPrintable: true);
+                UpdatePrireren.Log(Logging.__("_errorRebootingTarget"), logToFileAndStdout: true, addNewLine: true);
                 return false;
             }
 
-            UpdatePrireren.Log(Logging.__("_infoRebootingTarget"), makeLog: true, isPrintable: true);
-            UpdatePrireren.Log(Logging.__("_infoWaitingForTargetToShutDown"), makeLog: true, isPrintable: true);
+            UpdatePrireren.Log(Logging.__("_infoRebootingTarget"), logToFileAndStdout: true, addNewLine: true);
+            UpdatePrireren.Log(Logging.__("_infoWaitingForTargetToShutDown"), logToFileAndStdout: true, addNewLine: true);
 
             uint i = 0;
 
@@ -308,18 +308,18 @@ namespace UpdateOptionPrireren.CommunicationLayer
             while (i < timeoutSeconds && CommunicationUtils.PingHost(this.server))
             {
                 if (verbose)
-                    UpdatePrireren.Log(".", makeLog: true, isPrintable: false);
+                    UpdatePrireren.Log(".", logToFileAndStdout: true, addNewLine: false);
                 System.Threading.Thread.Sleep(1 * 1000);
                 i++;
             }
-            UpdatePrireren.Log("", makeLog: true, isPrintable: true);
+            UpdatePrireren.Log("", logToFileAndStdout: true, addNewLine: true);
 
             // Reaching the limit in phase one means the target never went down, so phase two is
             // skipped.
             if (i < timeoutSeconds)
             {
-                UpdatePrireren.Log(Logging.__("_infoTargetDown"), makeLog: true, isPrintable: true);
-                UpdatePrireren.Log(Logging.__("_infoWaitingForTargetToComeUp"), makeLog: true, isPrintable: true);
+                UpdatePrireren.Log(Logging.__("_infoTargetDown"), logToFileAndStdout: true, addNewLine: true);
+                UpdatePrireren.Log(Logging.__("_infoWaitingForTargetToComeUp"), logToFileAndStdout: true, addNewLine: true);
 
                 i = 0;
                 // Phase two restarts the counter and waits for pings to return, with the same
@@ -327,14 +327,14 @@ namespace UpdateOptionPrireren.CommunicationLayer
                 while (i < timeoutSeconds && !CommunicationUtils.PingHost(this.server))
                 {
                     if (verbose)
-                        UpdatePrireren.Log(".", makeLog: true, isPrintable: false);
+                        UpdatePrireren.Log(".", logToFileAndStdout: true, addNewLine: false);
                     System.Threading.Thread.Sleep(1 * 1000);
                     i++;
                 }
-                UpdatePrireren.Log("", makeLog: true, isPrintable: true);
+                UpdatePrireren.Log("", logToFileAndStdout: true, addNewLine: true);
 
                 if (i >= timeoutSeconds)
-                    UpdatePrireren.Log(Logging.__("_errorStartingTarget"), makeLog: true, isPrintable: true);
+                    UpdatePrireren.Log(Logging.__("_errorStartingTarget"), logToFileAndStdout: true, addNewLine: true);
                 else
                 {
                     RebootError = false;
@@ -342,7 +342,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
                 }
             }
             else
-                UpdatePrireren.Log(Logging.__("_errorStopingTarget"), makeLog: true, isPrintable: true);
+                UpdatePrireren.Log(Logging.__("_errorStopingTarget"), logToFileAndStdout: true, addNewLine: true);
             return false;
         }
 
@@ -379,11 +379,13 @@ namespace UpdateOptionPrireren.CommunicationLayer
         public bool IsTelnet() { return false; }
 
         /// <summary>
-        /// timeoutSeconds has no effect. This returns the result of the last SendCommand.
+        /// timeoutSeconds has no effect. This returns the result of the last SendCommand, of a result=… line
+        /// only the bare value (as Telnet does).
         /// </summary>
         public string GetResponse(int timeoutSeconds)
         {
-            return response;
+            Match result = Regex.Match(response ?? string.Empty, "result=(.*)");
+            return result.Success ? result.Groups[1].Value.Trim() : response;
         }
 
         public void WaitForPrireren(int timeout, string msg)
@@ -410,13 +412,13 @@ namespace UpdateOptionPrireren.CommunicationLayer
         {
             SendCommand(telnetCommand);
 
-            UpdatePrireren.Log(Logging.__("_infoTelnetWaitingForResponse") + expectedResponse, makeLog: false, isPrintable: true);
+            UpdatePrireren.Log(Logging.__("_infoTelnetWaitingForResponse") + expectedResponse, logToFileAndStdout: false, addNewLine: true);
 
             // Trailing spaces are trimmed, then trailing newlines, and a substring match is
             // applied. For example, "done\n" matches "done". A null response or no match throws.
             if (response != null && response.TrimEnd(" ".ToCharArray()).TrimEnd("\n".ToCharArray()).Contains(expectedResponse))
             {
-                UpdatePrireren.Log(Logging.__("_infoTelnetAnswerReceived") + response, makeLog: false, isPrintable: true);
+                UpdatePrireren.Log(Logging.__("_infoTelnetAnswerReceived") + response, logToFileAndStdout: false, addNewLine: true);
             }
             else
                 throw new Exception(Logging.__("_errorResponseTimeoutRetry") + "TelnetSendAndExpectResponse " + expectedResponse);
