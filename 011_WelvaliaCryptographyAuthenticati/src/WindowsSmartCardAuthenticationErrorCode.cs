@@ -12,6 +12,11 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
         #region Public Properties
 
         /// <summary>
+        /// The call succeeded.
+        /// </summary>
+        public const uint SCARD_S_SUCCESS = 0x00000000;
+
+        /// <summary>
         /// The card is blocked.
         /// </summary>
         public const uint SCARD_W_CHV_BLOCKED = 0x8010006C;

@@ -2,7 +2,6 @@ namespace Welvalia.Pams.License
 {
     using System.CodeDom.Compiler;
     using System.Xml.Serialization;
-    using Serialization;
 
     [XmlInclude(typeof(LiuipIdentity))]
     [XmlInclude(typeof(CertificateIdentity))]

@@ -2,7 +2,6 @@ namespace Welvalia.Pams.License
 {
 	using System;
 	using JetBrains.Annotations;
-	using Welvalia.Pams.License.Validation.Contracts;
     using System.CodeDom.Compiler;
 	using System.Collections.Generic;
 	using System.Xml.Serialization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Welvalia.Cryptography;
 using Welvalia.Cryptography.Authentication.Smartcards;
-using Welvalia.Misc;
 using Welvalia.Pams.License.Client.NativeHelpers;
 using SystemInterface.Security.Certificate;
 using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certificate2;

@@ -10,6 +10,12 @@ using PamsClientSdkNativeBridge;
 
 internal class Module1
 {
+    /// <summary>The application whose licences the SCULi checks read.</summary>
+    internal static readonly char[] LicenseApplicationName = "SCULi".ToCharArray();
+
+    /// <summary>The application identity the PME1 licence files are downloaded for: every PME1 ID.</summary>
+    internal static readonly char[] AccountingLiuip = "PME1.ID:*:*:*:*:*:*:*:*:*:*".ToCharArray();
+
     internal static int HRESULT_FROM_WIN32(uint x)
     {
         uint num;
@@ -126,6 +132,19 @@ internal class Module1
             return 1232;
         }
         return Marshal.GetHRForException(e);
+    }
+
+    internal static unsafe int CreatePamsSdkWrapper(char* workingDirectory, int* pBootstrapperHandle)
+    {
+        try
+        {
+            *pBootstrapperHandle = PamsClientSdkNativeBridge.PamsClientSdkNativeBridge.CreatePamsSdkWrapper(new string(workingDirectory));
+        }
+        catch (Exception e)
+        {
+            return Module1.GetHRForException(e);
+        }
+        return 0;
     }
 
     internal static int ReleasePamsSdkWrapper(int bootstrapperHandle)
@@ -259,7 +278,7 @@ internal class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+    internal static bool ProcessCertificateCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
         switch (sslPolicyErrors)
         {

@@ -32,7 +32,7 @@ namespace Welvalia.Pams.License.Services
         /// <value>
         /// The license file.
         /// </value>
-        [XmlElement(Namespace = "http://pams.vendor.example/license")]
+        [XmlElement(Namespace = LicenseFile.LicenseServiceNamespace)]
         public LicenseFile LicenseFile { get; set; }
     }
 }

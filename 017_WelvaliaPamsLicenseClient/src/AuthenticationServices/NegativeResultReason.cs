@@ -26,5 +26,15 @@ namespace Welvalia.Pams.License.Client.AuthenticationServices
         /// Another error.
         /// </summary>
         FatalError,
+
+        /// <summary>
+        /// The identity was refused access.
+        /// </summary>
+        AccessDenied,
+
+        /// <summary>
+        /// The identity could not be authenticated.
+        /// </summary>
+        AuthenticationFailed,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using Welvalia.Aspects;
-using Welvalia.Cryptography.Authenticatable.Exceptions;
 using Welvalia.Pams.License.Client.AuthenticationServices;
 using Welvalia.Pams.License.Exceptions;
 using Nito.AsyncEx;

@@ -21,7 +21,7 @@ namespace Welvalia.Pams.License.Client.NativeHelpers
             // Posted rather than shown inline, so the box opens on the captured context's thread
             // and this call returns at once without waiting for the user.
             // SynchronizationContext.Current must be non-null when called.
-            SynchronizationContext.Current.Post(x => PromptUser(title, message, type, NotificationButton.Ok), null);
+            SynchronizationContext.Current.Post(x => PromptUser(title, message, type, NotificationButton.OK), null);
         }
 
         /// <summary>
@@ -64,10 +64,10 @@ namespace Welvalia.Pams.License.Client.NativeHelpers
             var messageBoxButtons = MessageBoxButtons.OK;
             switch (buttons)
             {
-                case NotificationButton.Ok:
+                case NotificationButton.OK:
                     messageBoxButtons = MessageBoxButtons.OK;
                     break;
-                case NotificationButton.OkCancel:
+                case NotificationButton.OKCancel:
                     messageBoxButtons = MessageBoxButtons.OKCancel;
                     break;
                 case NotificationButton.YesNoCancel:
@@ -85,7 +85,7 @@ namespace Welvalia.Pams.License.Client.NativeHelpers
             switch (MessageBox.Show(message, type.ToString(), messageBoxButtons))
             {
                 case DialogResult.OK:
-                    promptResult = PromptResult.Ok;
+                    promptResult = PromptResult.OK;
                     break;
                 case DialogResult.Cancel:
                     promptResult = PromptResult.Cancel;
@@ -108,7 +108,7 @@ namespace Welvalia.Pams.License.Client.NativeHelpers
         /// <param name="type">Specifies the <seealso cref="NotificationType"/> of the message.</param>
         /// <param name="buttons">The set of buttons to show the user.</param>
         /// <returns>The prompt result.</returns>
-        public PromptResult PromptUser(string message, NotificationType type = NotificationType.None, NotificationButton buttons = NotificationButton.Ok)
+        public PromptResult PromptUser(string message, NotificationType type = NotificationType.Information, NotificationButton buttons = NotificationButton.OK)
         {
             // Passes an empty title.
             return this.PromptUser(string.Empty, message, type, buttons);

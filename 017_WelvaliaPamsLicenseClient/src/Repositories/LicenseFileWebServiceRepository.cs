@@ -9,7 +9,7 @@ using Welvalia.Pams.License.Services.Contracts;
 using PostSharp.Patterns.Contracts;
 using SystemInterface.IO;
 using SystemWrapper.IO;
-using Unity.Attributes;
+using Unity;
 
 namespace Welvalia.Pams.License.Client.Repositories
 {
@@ -103,7 +103,7 @@ namespace Welvalia.Pams.License.Client.Repositories
 
             // The namespace has to match the one the signed file uses, otherwise the re-serialized
             // XML differs and the authenticity check can fail.
-            this.xmlSerializationService.Serialize(memoryStream, (LicenseFile)licenseFile, "http://pams.welvalia.i/license");
+            this.xmlSerializationService.Serialize(memoryStream, (LicenseFile)licenseFile, LicenseFile.LicenseServiceNamespace);
             // Rewinds so the check reads the document from its start rather than from the end left
             // by writing.
             memoryStream.Seek(0, SeekOrigin.Begin);

@@ -1,10 +1,10 @@
 using JetBrains.Annotations;
 using Welvalia.Aspects;
 using Welvalia.Pams.License.Client.Exceptions;
-using Welvalia.Pams.License.Cryptography.Services.Contracts;
 using Welvalia.Pams.License.Exceptions;
 using Welvalia.Pams.License.Services.Contracts;
 using PostSharp.Patterns.Contracts;
+using NotNullAttribute = PostSharp.Patterns.Contracts.NotNullAttribute;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -196,7 +196,7 @@ namespace Welvalia.Pams.License.Client.Services
                 }
                 else
                 {
-                    xmlSerializerService.Serialize(fileStream, licenseFile, "http://pams.welvalia.i/license");
+                    xmlSerializerService.Serialize(fileStream, licenseFile, LicenseFile.LicenseServiceNamespace);
                 }
             }
         }

@@ -4,6 +4,7 @@ using Welvalia.Cryptography.Services;
 using Welvalia.Cryptography.SignatureVerification;
 using Welvalia.Pams.License.Client.Contracts.Services;
 using PostSharp.Patterns.Contracts;
+using NotNullAttribute = PostSharp.Patterns.Contracts.NotNullAttribute;
 using System.IO;
 using SystemInterface.IO;
 

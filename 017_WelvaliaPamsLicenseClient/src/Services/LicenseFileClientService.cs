@@ -10,7 +10,6 @@ using Welvalia.Identity;
 using Welvalia.Pams.License.Client.AuthenticationStrategies;
 using Welvalia.Pams.License.Client.NativeHelpers;
 using Welvalia.Pams.License.Client.Services.Contracts;
-using Welvalia.Pams.License.Verification;
 
 using SystemInterface.Attributes;
 using SystemInterface.Security.Certificate;
@@ -175,7 +174,7 @@ namespace Welvalia.Pams.License.Client.Services
       this.licenseFileStorageService = licenseFileStorageService;
     }
 
-    public Welvalia.Pams.License.Client.Services.Contracts.ILicenseFileClientService Create(Welvalia.Identity.IdentityBase fileOwner, Welvalia.Pams.License.Client.NativeHelpers.SupportedAuthenticationStrategies desiredAuthenticationStrategy, string applicationName)
+    public Welvalia.Pams.License.Client.Services.Contracts.ILicenseFileClientService Create(Welvalia.Pams.License.IdentityBase fileOwner, Welvalia.Pams.License.Client.NativeHelpers.SupportedAuthenticationStrategies desiredAuthenticationStrategy, string applicationName)
     {
       return new global::Welvalia.Pams.License.Client.Services.LicenseFileClientService(fileOwner, desiredAuthenticationStrategy, this.authenticationStrategyFactory(), this.resourceProviderServiceFactory(), this.rightsProviderFactory(), this.resourcesReaderService(), this.securedEntitiesReaderService(), applicationName, this.licenseFileStorageService());
     }

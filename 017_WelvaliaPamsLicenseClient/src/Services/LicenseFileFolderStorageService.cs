@@ -5,7 +5,6 @@ using System.Xml;
 using JetBrains.Annotations;
 using Welvalia.Contracts.UserInterface;
 using Welvalia.Pams.License.Client.Exceptions;
-using Welvalia.Pams.License.Client.Extensions;
 using Welvalia.Pams.License.Client.Properties;
 using Welvalia.Pams.License.Client.Repositories;
 using Welvalia.Pams.License.Client.Services.Contracts;
@@ -83,7 +82,7 @@ namespace Welvalia.Pams.License.Client.Services
             // no exception.
             if (!fileToImport.IsDataValid())
             {
-                userNotificationService.PromptUserAboutError(Translations.InvalidLicenseMessage);
+                userNotificationService.PromptUserAboutError(Translations.InvalidLicenseMessage, NotificationButton.OK);
                 return;
             }
 

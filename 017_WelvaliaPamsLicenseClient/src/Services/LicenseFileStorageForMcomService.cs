@@ -69,7 +69,7 @@ namespace Welvalia.Pams.License.Client.Services
                             // rather than appends.
                             using (var outFileStream = fileWrap.Open(savePath, FileMode.Create))
                             {
-                                xmlSerializerService.Serialize(outFileStream, fileToImport, "http://licensing.example/license");
+                                xmlSerializerService.Serialize(outFileStream, fileToImport, LicenseFile.LicenseServiceNamespace);
                             }
                         }
                         catch (Exception e)
@@ -83,7 +83,7 @@ namespace Welvalia.Pams.License.Client.Services
             }
             else
             {
-                userNotificationService.PromptUserAboutError(Translations.InvalidLicenseMessage);
+                userNotificationService.PromptUserAboutError(Translations.InvalidLicenseMessage, NotificationButton.OK);
             }
         }
     }

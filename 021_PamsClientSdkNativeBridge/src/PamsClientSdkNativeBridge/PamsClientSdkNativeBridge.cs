@@ -31,6 +31,16 @@ namespace PamsClientSdkNativeBridge
 #endregion
 
 #region Public methods
+        /// <summary>
+        /// Creates a bootstrapper storing its licence files in workingDirectory and hands out its handle.
+        /// </summary>
+        public static int CreatePamsSdkWrapper(string workingDirectory)
+        {
+            var bootStrapper = new LicenseFileClientServiceBootstrapperFactory().Create(new string(Module1.LicenseApplicationName), workingDirectory, Welvalia.Pams.License.Client.NativeHelpers.SupportedAuthenticationStrategies.AuthenticateOnce);
+            m_licenseFileClientServiceBootstrapperDictionary.Add(++m_nextAvailableHandle, bootStrapper);
+            return m_nextAvailableHandle;
+        }
+
         public static void ReleasePamsSdkWrapper(int bootstrapperHandle)
         {
             // The lookup comes first, so an unknown handle throws before anything is removed. The

@@ -5,7 +5,7 @@ using Welvalia.Pams.License.XmlDigSig;
 
 namespace Welvalia.Pams.License.Services.Contracts
 {
-  [ServiceContract(Namespace = "http://license-service.example/license/versionedService/201811")]
+  [ServiceContract(Namespace = GlobalConstants.LicenseServiceNamespace)]
   [XmlSerializerFormat]
   public interface ILicenseService
   {
