@@ -188,7 +188,7 @@ namespace MCom.Tests
                 try
                 {
                     Assert.Equal(1, ScanEthernet(host.Session, "127.0.0.1"));
-                    Assert.Equal(0, ScanEthernet(host.Session, "192.0.2.1"));
+                    Assert.Equal(0, ScanEthernet(host.Session, "127.0.0.3"));
                 }
                 finally
                 {

@@ -110,7 +110,7 @@ namespace UpdateOption.Tests
 
             Assert.True(tool.IsConnected());
             Assert.Null(PrirerenConstants.PrirerenAutoIp);
-            Assert.Equal("127.0.0.1", tool.GetIPAddress());
+            Assert.Equal("127.0.0.2", tool.GetIPAddress());
             Assert.Equal(35, tool.GetSoftwareVersion());
         }
 

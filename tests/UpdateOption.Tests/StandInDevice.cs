@@ -8,7 +8,7 @@ using Xunit;
 namespace UpdateOption.Tests
 {
     /// <summary>
-    /// Starts stubs/PrirerenDevice (the stand-in device on 127.0.0.1, ports 22/23/21) with the given options and
+    /// Starts stubs/PrirerenDevice (the stand-in device on 127.0.0.2, ports 22/23/21) with the given options and
     /// keeps the commands it logs; a start with other options replaces the running one.
     /// </summary>
     public sealed class StandInDevice : IDisposable

@@ -56,8 +56,8 @@ namespace UpdateOption.Tests
             tool.StopDeviceFinder();
 
             Assert.True(cmdMode);
-            Assert.Equal("127.0.0.1", PrirerenConstants.PrirerenIpNormal);
-            Assert.Equal("127.0.0.1", PrirerenConstants.PrirerenIpRecovery);
+            Assert.Equal("127.0.0.2", PrirerenConstants.PrirerenIpNormal);
+            Assert.Equal("127.0.0.2", PrirerenConstants.PrirerenIpRecovery);
             Assert.False(string.IsNullOrEmpty(PrirerenConstants.RootPasswordCipher));
             Assert.EndsWith("/snp", tool.GetSnapshotLocation());
             Assert.EndsWith("/updateL3", tool.GetUpdateLocationL3());

@@ -27,6 +27,11 @@ namespace UpdateOptionPrireren.CommonTools
             {
                 return false;
             }
+            catch (System.Net.Sockets.SocketException)
+            {
+                // Mono reports an unreachable host this way.
+                return false;
+            }
         }
     }
 }

@@ -27,7 +27,7 @@ namespace PrirerenDevice
             var services = new ServiceCollection();
             services.AddLogging();
             services.Configure<DotNetFileSystemOptions>(o => o.RootPath = _device.Root);
-            services.Configure<FtpServerOptions>(o => { o.ServerAddress = "127.0.0.1"; o.Port = _port; });
+            services.Configure<FtpServerOptions>(o => { o.ServerAddress = Program.Address.ToString(); o.Port = _port; });
             services.AddFtpServer(builder => builder.UseDotNetFileSystem());
             services.AddSingleton<IMembershipProvider, RootMembership>();
             services.AddSingleton<IAccountDirectoryQuery, SingleRootWithoutHomeAccountDirectoryQuery>();

@@ -53,7 +53,7 @@ namespace PrirerenDevice
             _server.ChannelRequest += (sender, e) => e.IsAuthorized = true;
             _server.SessionOpened += (sender, session) =>
                 session.ChannelOpening += (s, e) => e.Channel.Request += (s2, r) => OnRequest(e.Channel, r);
-            _ = _server.AcceptSessionsAsync(_port, IPAddress.Loopback);
+            _ = _server.AcceptSessionsAsync(_port, Program.Address);
         }
 
         public void DropSessions()

@@ -20,7 +20,7 @@ namespace PrirerenDevice
         public TelnetServer(Device device, int port)
         {
             _device = device;
-            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener = new TcpListener(Program.Address, port);
         }
 
         public void Start()
