@@ -57,7 +57,7 @@ namespace Licensing
             }
             catch (Exception e)
             {
-                Console.WriteLine("refused: {0}: {1}", e.GetType().FullName, e.Message); if (Environment.GetEnvironmentVariable("LICENSING_TRACE") != null) Console.WriteLine(e);
+                Console.WriteLine("refused: {0}: {1}", e.GetType().FullName, e.Message);
                 return 1;
             }
             finally

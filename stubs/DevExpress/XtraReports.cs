@@ -146,7 +146,7 @@ namespace DevExpress.XtraReports.UI
         public XRControlCollection Bands => Controls;
 
         /// <summary>
-        /// Reads a plain XML layout: &lt;Parameters&gt; with &lt;Parameter Name Value Description/&gt;,
+        /// Reads a plain XML layout: &lt;Parameters&gt; with &lt;Parameter Name Value/&gt;,
         /// and &lt;Bands&gt; whose elements are band classes (DetailBand, PageHeaderBand, ...) holding
         /// XRLabel elements; attributes Name, Text, HeightF, X, Y, Width; root attribute Landscape.
         /// Replaces what the report held.
@@ -159,7 +159,7 @@ namespace DevExpress.XtraReports.UI
             Landscape = (bool?)root.Attribute("Landscape") ?? false;
             foreach (var element in root.Elements("Parameters").Elements("Parameter"))
             {
-                Parameters.Add(new Parameter { Name = (string)element.Attribute("Name"), Value = (string)element.Attribute("Value"), Description = (string)element.Attribute("Description") });
+                Parameters.Add(new Parameter { Name = (string)element.Attribute("Name"), Value = (string)element.Attribute("Value") });
             }
             foreach (var element in root.Elements("Bands").Elements())
             {
@@ -210,7 +210,6 @@ namespace DevExpress.XtraReports.Parameters
     public class Parameter
     {
         public string Name { get; set; }
-        public string Description { get; set; }
         public object Value { get; set; }
         public bool Visible { get; set; } = true;
     }

@@ -261,6 +261,7 @@ namespace MCom.Tests
             Assert.Contains("CN=Sample User", fromFile.Subject);
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
+            bool imported = store.Certificates.Contains(fromFile); // e.g. by the README's certmgr step: left there
             store.Add(fromFile);
             store.Close();
             try
@@ -270,7 +271,8 @@ namespace MCom.Tests
             finally
             {
                 store.Open(OpenFlags.ReadWrite);
-                store.Remove(fromFile);
+                if (!imported)
+                    store.Remove(fromFile);
                 store.Close();
             }
 

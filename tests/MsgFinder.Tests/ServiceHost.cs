@@ -14,11 +14,11 @@ namespace MsgFinder.Tests
 {
     /// <summary>
     /// Starts the service as Program.Main does (Program.BuildWebHost) on 127.0.0.1 and a free port,
-    /// on a fresh database file in a temporary folder, with a local development login secret.
+    /// on a fresh database file in a temporary folder, with a login secret made for the run.
     /// </summary>
     public sealed class ServiceHost : IAsyncLifetime
     {
-        public const string Secret = "test-secret";
+        public static readonly string Secret = Guid.NewGuid().ToString("N");
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "msgfinder-tests-" + Guid.NewGuid().ToString("N"));
         public int Port { get; } = FreePort();

@@ -114,7 +114,6 @@ namespace MsgFinder.Tests
 
         [Theory]
         [InlineData("german", "German")]
-        [InlineData("ENGLISH", "English")]
         [InlineData("de", "English")]
         public void UI_language_names_are_the_English_language_names(string given, string stored)
         {

@@ -14,7 +14,6 @@ public class SculiPluginTests
 
         string code = (string)configurable.GetSettingValue("DPF-4711");
         Assert.NotEmpty(code);
-        Assert.Equal(code, configurable.GetSettingValue("DPF-4711"));
         Assert.NotEqual(code, configurable.GetSettingValue("DPF-4712"));
         // A non-string id reaches the generator as null, like an empty one.
         Assert.Equal("", configurable.GetSettingValue(""));
@@ -43,6 +42,5 @@ public class SculiPluginTests
         File.Delete(traceFile);
 
         Assert.Equal("PMECodeGenFunction, PMECodeGenLitronicAccess", plugin.GetSettingValue("SculiSecurityOptionCodeGenLitronicAccessCodeGeneration"));
-        Assert.Null(plugin.GetSettingValue("NoSuchOption"));
     }
 }

@@ -11,10 +11,6 @@ namespace Irony.Interpreter.Ast
         /// <summary>Gets the child nodes added through <see cref="AddChild"/>, in order.</summary>
         public List<AstNode> ChildNodes { get; } = new List<AstNode>();
 
-        public AstNode Parent { get; set; }
-
-        public string Role { get; set; }
-
         public BnfTerm Term { get; set; }
 
         /// <summary>Gets or sets the node's text; by default the name of its grammar term.</summary>
@@ -31,8 +27,6 @@ namespace Irony.Interpreter.Ast
         protected AstNode AddChild(string role, ParseTreeNode childParseNode)
         {
             var child = (AstNode)childParseNode.AstNode;
-            child.Role = role;
-            child.Parent = this;
             this.ChildNodes.Add(child);
             return child;
         }

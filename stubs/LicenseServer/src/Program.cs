@@ -26,11 +26,11 @@ namespace LicenseServer
     public static class Program
     {
         /// <summary>
-        /// Listens on the address given as argument, else on the LicenseServiceAddress setting, until killed.
+        /// Listens on the address of the LicenseServiceAddress setting until killed.
         /// </summary>
-        public static void Main(string[] args)
+        public static void Main()
         {
-            var address = args.Length > 0 ? args[0] : ConfigurationManager.AppSettings["LicenseServiceAddress"];
+            var address = ConfigurationManager.AppSettings["LicenseServiceAddress"];
             using (var host = new ServiceHost(new RefusingLicenseService(), new Uri(address)))
             {
                 host.AddServiceEndpoint(typeof(ILicenseService), new BasicHttpBinding(), string.Empty);

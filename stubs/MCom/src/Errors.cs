@@ -13,16 +13,12 @@ namespace Welvalia.MCom
             Subgroup = subgroup;
             Code = code;
             DefaultText = defaultText;
-            Cause = cause;
-            Remedy = remedy;
         }
 
         public string Group { get; }
         public string Subgroup { get; }
         public uint Code { get; }
         public string DefaultText { get; }
-        public string Cause { get; }
-        public string Remedy { get; }
 
         public override string ToString()
         {

@@ -51,7 +51,6 @@ namespace Welvalia.MCom.MessageProvider
     {
         private const int PacketSize = 2;
         private readonly ICommunicationSession _session;
-        private readonly string _nativeLanguage;
         private readonly string _isoLanguage;
         private CancellationTokenSource _cancellation;
         private readonly HashSet<int> _reported = new HashSet<int>();
@@ -59,7 +58,6 @@ namespace Welvalia.MCom.MessageProvider
         public MessageAgent(ICommunicationSession session, string nativeLanguage, string isoLanguage)
         {
             _session = session;
-            _nativeLanguage = nativeLanguage;
             _isoLanguage = string.IsNullOrEmpty(isoLanguage) ? "en" : isoLanguage;
         }
 

@@ -284,10 +284,7 @@ namespace Welvalia.MCom.CommunicationLayer
 
         public MComApplication(string applicationName)
         {
-            ApplicationName = applicationName;
         }
-
-        public string ApplicationName { get; }
 
         public ICommunicationSession CreateCommunicationSession()
         {

@@ -197,7 +197,7 @@ namespace Welvalia.MCom.CommunicationLayer.Impl.Web
 
         public event Master5ServerEventHandler OnNewControllerEvent;
 
-        public int IntervalMilliseconds { get; set; } = 2000;
+        private const int IntervalMilliseconds = 2000;
 
         public void Trigger()
         {

@@ -18,8 +18,6 @@ namespace UpdateOptionPrireren.CommonTools.Core
         private readonly string _host;
         private readonly int _port;
         private readonly int _timeoutSeconds;
-        private readonly int _cols;
-        private readonly int _rows;
         private TcpClient _client;
         private NetworkStream _stream;
 
@@ -30,8 +28,6 @@ namespace UpdateOptionPrireren.CommonTools.Core
             _host = host;
             _port = port;
             _timeoutSeconds = timeoutSeconds;
-            _cols = cols;
-            _rows = rows;
         }
 
         public bool Connect()
@@ -42,7 +38,7 @@ namespace UpdateOptionPrireren.CommonTools.Core
                 if (!_client.ConnectAsync(_host, _port).Wait(_timeoutSeconds * 1000))
                     throw new TimeoutException();
                 _stream = _client.GetStream();
-                VirtualScreen = new VirtualScreen(_cols, _rows);
+                VirtualScreen = new VirtualScreen();
                 new Thread(ReadLoop) { IsBackground = true }.Start(VirtualScreen);
                 return true;
             }
@@ -192,16 +188,6 @@ namespace UpdateOptionPrireren.CommonTools.Core
     {
         private readonly StringBuilder _text = new StringBuilder();
         private int _read;
-
-        public VirtualScreen(int cols, int rows)
-        {
-            Cols = cols;
-            Rows = rows;
-        }
-
-        public int Cols { get; }
-
-        public int Rows { get; }
 
         internal bool HasUnread
         {
