@@ -36,6 +36,7 @@ namespace UpdateOption.Tests
             bool cmdMode = false;
             var tool = new UpdatePrireren(new[] { "-u" }, ref cmdMode);
             tool.StopDeviceFinder();
+            StandInDevice.LastTool = tool;
             return tool;
         }
 
@@ -55,7 +56,7 @@ namespace UpdateOption.Tests
             return updater;
         }
 
-        [Fact]
+        [RebootFact]
         public void A1_TelnetReleaseUpdate_FlashesEveryImageAfterItsChecksum()
         {
             StandInDevice.Start("--no-ssh");
@@ -72,7 +73,7 @@ namespace UpdateOption.Tests
             Assert.True(StandInDevice.Logged("flashcp /tmp/'sysupgrade_LOADER_R.bin' '/dev/mtd2'"));
         }
 
-        [Fact]
+        [RebootFact]
         public void A2_TelnetReleaseUpdate_RefusesAnImageWhoseChecksumDiffers()
         {
             string corrupt = Path.Combine(TempFolder(), "fullupdate_corrupt.zip");
@@ -151,7 +152,7 @@ namespace UpdateOption.Tests
             Assert.StartsWith("PrireRen_Snapshot_SN4711_", Path.GetFileName(archive));
         }
 
-        [Fact]
+        [RebootFact]
         public void B5_Reboot_WaitsForTheDeviceToGoDownAndComeBack()
         {
             StandInDevice.Start("--secure-boot");
@@ -178,7 +179,7 @@ namespace UpdateOption.Tests
             Assert.False(StandInDevice.Logged("scp -t"));
         }
 
-        [Fact]
+        [RebootFact]
         public void B7_StartUpdate_UploadsThePackageAndBootsIntoRecovery()
         {
             StandInDevice.Start("--secure-boot");
@@ -196,7 +197,7 @@ namespace UpdateOption.Tests
             Assert.True(StandInDevice.Logged("fw_setenv bootmode recovery"));
         }
 
-        [Fact]
+        [RebootFact]
         public void B8_UpdateFirmware_UploadsTheFileAndReadsTheUpdateLog()
         {
             StandInDevice.Start("--secure-boot");

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using UpdateOptionPrireren;
+using UpdateOptionPrireren.CommonTools;
 using Xunit;
 
 namespace UpdateOption.Tests
@@ -16,6 +19,9 @@ namespace UpdateOption.Tests
         private static Process _process;
         private static string _options;
         public static readonly List<string> Log = new List<string>();
+
+        /// <summary>The tool of the last device job (the firmware update).</summary>
+        public static UpdatePrireren LastTool;
         public static string Root { get; private set; }
 
         public static void Start(string options)
@@ -56,7 +62,48 @@ namespace UpdateOption.Tests
 
         public void Dispose()
         {
+            // The firmware job leaves its FTP connection to its finalizer, whose disconnect hangs Mono's unloading of
+            // the test domain (the run never ends): close it here.
+            if (LastTool != null)
+                ((IDisposable)typeof(UpdatePrireren).GetField("_fwUpdater", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastTool)).Dispose();
             Stop();
+        }
+    }
+
+    /// <summary>
+    /// A device job that reboots the device. The stand-in can only go down where it may add a route (root with
+    /// CAP_NET_ADMIN and iproute2) that stops the pings; elsewhere the tool would wait out its time-outs of 3 to 10
+    /// minutes for each reboot, so the job is skipped there.
+    /// </summary>
+    public sealed class RebootFactAttribute : FactAttribute
+    {
+        private static readonly Lazy<bool> DeviceCanGoDown = new Lazy<bool>(() =>
+        {
+            Route("del"); // left by a device stopped while down
+            return Route("add") && !CommunicationUtils.PingHost("127.0.0.2") & Route("del");
+        });
+
+        public RebootFactAttribute()
+        {
+            if (!DeviceCanGoDown.Value)
+                Skip = "the stand-in device can't take 127.0.0.2 away here (needs root with CAP_NET_ADMIN and iproute2)";
+        }
+
+        private static bool Route(string verb)
+        {
+            try
+            {
+                using (var ip = Process.Start(new ProcessStartInfo("ip", "route " + verb + " unreachable 127.0.0.2/32 table local") { UseShellExecute = false, RedirectStandardError = true }))
+                {
+                    ip.StandardError.ReadToEnd();
+                    ip.WaitForExit();
+                    return ip.ExitCode == 0;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 

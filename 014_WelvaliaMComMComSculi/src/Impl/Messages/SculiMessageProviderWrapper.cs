@@ -193,14 +193,6 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
         /// <returns>read operation</returns>
         public ISculiEventTableAsyncRead AsyncReadHistoryMessages()
         {
-            // The agent is triggered only on the first call after a connect or Close. Later calls
-            // just enqueue another request. This throws NullReferenceException if no Open event
-            // has created _messageAgent yet.
-            if (!_agentIsRunning)
-            {
-                _messageAgent.Trigger();
-                _agentIsRunning = true;
-            }
             Logger.GetInstance().Info(this, "start AsyncReadHistoryMessages");
             var result = new SculiEventTableAsyncReadOperation();
 
@@ -216,6 +208,15 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
                     result.State = TSculiAsyncOperationState.earTerminated;
                     Logger.GetInstance().Info(this, "AsyncReadHistoryMessages terminated");
                 }
+            }
+            // The agent is triggered only on the first call after a connect or Close. Later calls
+            // just enqueue another request. It starts after the request is queued, so that its first
+            // packet finds it. This throws NullReferenceException if no Open event
+            // has created _messageAgent yet.
+            if (!_agentIsRunning)
+            {
+                _messageAgent.Trigger();
+                _agentIsRunning = true;
             }
             return result;
         }
