@@ -26,10 +26,10 @@ namespace UpdateOptionPrireren.CommandMode
                         case "-r": Console.WriteLine(tool.GetPrirerenOptionsReport()); break;
                         case "-o": Console.WriteLine(tool.GetAvailableOptions2()); break;
                         case "-d": Console.WriteLine(tool.GetAvailableOptionsAndDesc3()); break;
-                        case "-x": Console.WriteLine("Success: " + tool.ExecuteCmdOnPrireRen(args[1], args[2]) + "\n" + tool.GetCmdOutput()); break;
+                        case "-x" when args.Length > 2: Console.WriteLine("Success: " + tool.ExecuteCmdOnPrireRen(args[1], args[2]) + "\n" + tool.GetCmdOutput()); break;
                         case "-s": Console.WriteLine("Snapshot: " + tool.CreateSnapshot()); break;
                         case "-b": tool.PrirerenReboot(); break;
-                        case "-p": tool.UpdateSoftware(args[1]); break;
+                        case "-p" when args.Length > 1: tool.UpdateSoftware(args[1]); break;
                         case "-f": tool.UpdateFirmware(); break;
                         default:
                             Console.WriteLine("UpdatePrireren -u | -v | -r | -o | -d | -x <command> <success text> | -s | -b | -p <package> | -f");

@@ -51,6 +51,9 @@ namespace Licensing
                             new LicenseFileWebServiceIdentifier(Identity(args[2]), new LiuipIdentity(args[3])));
                         Console.WriteLine("downloaded: {0}", licenseFile != null);
                         break;
+                    default:
+                        Console.WriteLine("usage: Licensing.exe <workingDir> certs | import <licenseFile.xml> | mcom <licenseFile.xml> | right <identity> <contextLiuid> <right> | download <identity> <applicationLiuip>");
+                        return 2;
                 }
 
                 return 0;

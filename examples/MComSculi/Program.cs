@@ -195,11 +195,18 @@ namespace MComSculiExample
                 List(volume.Root, volume.Name);
 
             var directory = (ISculiFileProviderDirectory)files.FindFileItemSync(controllerDirectory, true);
+            if (directory == null)
+            {
+                Console.WriteLine("directory " + controllerDirectory + ": not found");
+                return 1;
+            }
             List(directory, controllerDirectory);
 
             var upload = files.CopyFileToControllerAsync(localFile, (ISculiFileProviderItem)directory);
             WaitFor(upload);
             Console.WriteLine("copy " + localFile + " to the controller: " + upload.Status);
+            if (upload.Status != TSculiAsyncFileOperationStatus.efoTerminated)
+                return 1;
             List(directory, controllerDirectory);
 
             string remoteFile = controllerDirectory.TrimEnd('\\') + "\\" + localFile.Split('\\').Last();
@@ -319,7 +326,7 @@ namespace MComSculiExample
                         if (succeeded)
                             found++;
                         Console.WriteLine("scan " + device.ConnectionType + " " + device.IpAddress + " port " + device.Port + (device.Baudrate > 0 ? " " + device.Baudrate + " baud" : "")
-                                          + ": " + (succeeded ? "controller " + device.MachineClass + " " + device.MachineType + ", serial " + device.MachineSerialNumber : "probing"));
+                                          + ": " + (succeeded ? "controller " + device.MachineClass + " " + device.MachineType + ", serial " + device.MachineSerialNumber + ", LIUID " + device.Liuid : "probing"));
                     }
                 });
                 scanner.SetPortConnectionScannerFinishEventListener(() => { finished = true; Signal.Set(); });
@@ -346,7 +353,8 @@ namespace MComSculiExample
             WaitUntil(() => found != null, 10);
             agent.Stop();
             foreach (var device in found ?? new IControllerAgentDevice[0])
-                Console.WriteLine("discovered controller " + device.ControllerClass() + " at " + device.Host() + " (" + device.Url() + "), LIUID " + device.Liuid());
+                Console.WriteLine("discovered controller " + device.ControllerClass() + " at " + device.Host() + " (" + device.Url() + "), LIUID " + device.Liuid()
+                                  + ": machine " + device.MachineClass() + " " + device.MachineType() + ", serial " + device.MachineSerialNumber() + ", controller serial " + device.ControllerSerialNumber());
             Console.WriteLine("discovery stopped: " + (found != null ? found.Length : 0) + " controller(s)");
             return 0;
         }
@@ -354,8 +362,16 @@ namespace MComSculiExample
         private static int Security(string certificateFile, string password, string serialNumber)
         {
             var security = new McomSecurity();
-            var fromFile = security.GetUserCertificateFromFilePath(certificateFile, password);
-            Console.WriteLine("user certificate from file: " + fromFile.GetX509Certificate().Subject + ", serial " + fromFile.GetX509Certificate().SerialNumber);
+            try
+            {
+                var fromFile = security.GetUserCertificateFromFilePath(certificateFile, password);
+                Console.WriteLine("user certificate from file: " + fromFile.GetX509Certificate().Subject + ", serial " + fromFile.GetX509Certificate().SerialNumber);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("user certificate from file: " + e.Message);
+                return 1;
+            }
             try
             {
                 Console.WriteLine("licence file: " + security.GetLicenseFilePath());

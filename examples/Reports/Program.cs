@@ -34,11 +34,13 @@ namespace Reports
             report.AddTableBodyBorderColor("Data", 0x808080);
             report.AddTableHeaderBorderWidth("Data", 2);
             report.AddTableBodyBorderWidth("Data", 1);
+            int lastColumn = 0;
             using (var parser = new TextFieldParser(args[0]) { TextFieldType = FieldType.Delimited, Delimiters = new[] { "," } })
             {
                 foreach (var title in parser.ReadFields())
                 {
-                    Console.WriteLine($"AddColumn '{title}': {report.AddColumn("Data", title, 150)}");
+                    lastColumn = report.AddColumn("Data", title, 150);
+                    Console.WriteLine($"AddColumn '{title}': {lastColumn}");
                 }
                 while (!parser.EndOfData)
                 {
@@ -51,7 +53,7 @@ namespace Reports
                     Console.WriteLine($"AddTableRow {row}: {string.Join(" | ", fields)}");
                 }
             }
-            Console.WriteLine($"SetColumnAlignment(last column, right): {report.SetColumnAlignment("Data", 2, 64)}");
+            Console.WriteLine($"SetColumnAlignment(last column, right): {report.SetColumnAlignment("Data", lastColumn, 64)}");
             Console.WriteLine($"AddCellValue(unknown table): {report.AddCellValue("Unknown", 0, 0, "x")}");
             report.ExecuteTables();
             Console.WriteLine($"AddImage: {report.AddImage(Path.Combine(dir, "logo.png"), "PageHeader", 1200, 0, 150, 150, 2)}");

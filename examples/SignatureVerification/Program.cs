@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Xml;
 using SystemWrapper.IO;
+using Welvalia.Cryptography.Exceptions;
 using Welvalia.Cryptography.Services;
 using Welvalia.Cryptography.SignatureVerification;
 
@@ -27,7 +29,17 @@ namespace SignatureVerification
                 using (var stream = new StreamWrap(File.OpenRead(path)))
                 {
                     var document = signatureVerificationService.GetXmlDocumentFromStream(stream);
-                    var signedXml = signatureVerificationService.GetSignedXml(document, signatureVerificationService.GetXmlSignatureFromXmlDocument(document));
+                    XmlElement signature;
+                    try
+                    {
+                        signature = signatureVerificationService.GetXmlSignatureFromXmlDocument(document);
+                    }
+                    catch (SignatureNotFoundException e)
+                    {
+                        Console.WriteLine($"{path}: {e.Message}");
+                        continue;
+                    }
+                    var signedXml = signatureVerificationService.GetSignedXml(document, signature);
                     var isSignatureValid = signatureVerificationService.Verify(signedXml);
                     Console.WriteLine($"{path}: signature {(isSignatureValid ? "valid" : "INVALID")}");
                     if (isSignatureValid)

@@ -35,7 +35,7 @@ namespace SyncStorage
         // usage: SyncStorage.exe <database folder> <liuid>
         private static async Task<int> Main(string[] args)
         {
-            if (args.Length < 2)
+            if (args.Length < 2 || !new Liuid(args[1]).IsValid)
             {
                 Console.WriteLine("usage: SyncStorage.exe <database folder> <liuid>");
                 return 1;

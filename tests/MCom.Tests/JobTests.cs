@@ -165,13 +165,13 @@ namespace MCom.Tests
     [Collection("sequential")]
     public class ScannerDiscoveryLidatTests
     {
-        private static int ScanEthernet(IMComSculiCommunicationSession session, string addresses)
+        private static IMComSculiConnectionDevice[] ScanEthernet(IMComSculiCommunicationSession session, string addresses)
         {
             Environment.SetEnvironmentVariable("MCOM_SCAN_ADDRESSES", addresses);
             var scanner = session.GetConnectionScanner();
-            int found = 0;
+            var found = new IMComSculiConnectionDevice[0];
             bool finished = false;
-            scanner.SetPortConnectionScannerEventListener(devices => found += devices.Count(d => d.State == ScanDeviceState.ScanSucceeded));
+            scanner.SetPortConnectionScannerEventListener(devices => found = found.Concat(devices.Where(d => d.State == ScanDeviceState.ScanSucceeded)).ToArray());
             scanner.SetPortConnectionScannerFinishEventListener(() => finished = true);
             scanner.ScanEthernetAsync();
             Assert.True(Host.WaitUntil(() => finished, 30000));
@@ -187,8 +187,8 @@ namespace MCom.Tests
             {
                 try
                 {
-                    Assert.Equal(1, ScanEthernet(host.Session, "127.0.0.1"));
-                    Assert.Equal(0, ScanEthernet(host.Session, "127.0.0.3"));
+                    Assert.Equal(controller.Liuid, ScanEthernet(host.Session, "127.0.0.1").Single().Liuid);
+                    Assert.Empty(ScanEthernet(host.Session, "127.0.0.3"));
                 }
                 finally
                 {
@@ -214,6 +214,7 @@ namespace MCom.Tests
                     Assert.True(Host.WaitUntil(() => found != null));
                     agent.Stop();
                     Assert.Equal(host.Controller.Liuid, found.Single().Liuid());
+                    Assert.Equal(new[] { "SIM", "PRESS", "4711", "0815" }, new[] { found[0].MachineClass(), found[0].MachineType(), found[0].MachineSerialNumber(), found[0].ControllerSerialNumber() });
                 }
                 finally
                 {
@@ -238,6 +239,9 @@ namespace MCom.Tests
                     Assert.True(Host.WaitUntil(() => machines != null));
                     Assert.Equal("SIM-1", machines.Single().Identifier);
                     Assert.True(lidat.MustUseVpnTunnel());
+                    host.Connection.ConnectToLidatMachineEthernetAsync("XYZ", "", null, null, "en");
+                    Assert.True(Host.WaitUntil(() => host.HasState(MComSculiConnectionState.LidatConnectionError)));
+                    Assert.False(host.HasState(MComSculiConnectionState.LidatConnectionConnected));
                     host.Connection.ConnectToLidatMachineEthernetAsync("SIM-1", "", null, null, "en");
                     Assert.True(Host.WaitUntil(() => host.HasState(MComSculiConnectionState.LidatConnectionConnected)));
                     Assert.Equal(host.Controller.Liuid, host.Connection.Liuid);

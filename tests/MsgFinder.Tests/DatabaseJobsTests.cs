@@ -66,12 +66,16 @@ namespace MsgFinder.Tests
             var admin = await AdminClient.LogIn(host);
             var messageTypeId = await admin.CreateMessageType("Tips", 0x31, "Filter clogged", "Filter verstopft");
             var tipId = await admin.CreateTip(messageTypeId, "Replace the clogged filter cartridge");
+            var serviceTipId = await admin.CreateTip(messageTypeId, "Filter housing replaced by service", tipTypeId: 2);
 
             var byWord = await admin.Get("api/tips/search?conditions=\"cartridge\":text");
-            var fuzzy = await admin.Get("api/tips/fuzzysearch?searchText=filters%20replaced");
+            async Task<int[]> Fuzzy(string tipType) => (await admin.Get("api/tips/fuzzysearch?searchText=filters%20replaced" + tipType))
+                .GetProperty("results").EnumerateArray().Select(r => r.GetProperty("id").GetInt32()).OrderBy(id => id).ToArray();
 
             Assert.Equal(tipId, byWord.GetProperty("results")[0].GetProperty("id").GetInt32());
-            Assert.Equal(tipId, fuzzy.GetProperty("results")[0].GetProperty("id").GetInt32());
+            Assert.Equal(new[] { tipId, serviceTipId }, await Fuzzy(""));
+            Assert.Equal(new[] { tipId }, await Fuzzy("&tipType=Hint"));
+            Assert.Equal(new[] { serviceTipId }, await Fuzzy("&tipType=Service"));
         }
 
         [Fact]

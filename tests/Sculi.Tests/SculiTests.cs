@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Welvalia.Sculi;
 using Xunit;
 
@@ -42,5 +43,26 @@ public class SculiPluginTests
         File.Delete(traceFile);
 
         Assert.Equal("PMECodeGenFunction, PMECodeGenLitronicAccess", plugin.GetSettingValue("SculiSecurityOptionCodeGenLitronicAccessCodeGeneration"));
+    }
+
+    [Fact]
+    public void ExampleOfflinePluginLoadsAFileTheHostOpens()
+    {
+        var host = SculiHost.Program.Start(typeof(SculiPlugin.Boot).Assembly.Location, "Sculi.Examples.SculiPlugin.Boot");
+        var factory = host.Factories.OfType<ISculiOfflinePluginFactory>().Single();
+        Assert.Equal("rec", factory.GetFileExtensions());
+        var plugin = (ISculiOfflinePlugin)factory.CreateOfflinePlugin(host);
+        Assert.False(plugin.NeedContext);
+
+        // Longer than one 5-byte read of Load.
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "Press7 speed 42.5");
+        Assert.True(SculiHost.Program.Load(plugin, file));
+        // An empty file can't be read.
+        File.WriteAllText(file, "");
+        Assert.False(SculiHost.Program.Load(plugin, file));
+        Assert.True(host.Tracer.SaveToFile(file));
+        Assert.Contains("Example offline plug-in: Read: Press7 speed 42.5", File.ReadAllText(file));
+        File.Delete(file);
     }
 }

@@ -38,13 +38,6 @@ namespace Welvalia.MCom.MComSculi.Connection
 
         void SetGetModemsListener(int callbackPointer);
 
-        /// <summary>
-        /// Managed delegate overloads of the two integer pointer registrations above.
-        /// </summary>
-        void SetGetMachinesListener(Impl.Connection.SetGetLidatMachinesEvent callback);
-
-        void SetGetModemsListener(Impl.Connection.SetGetLidatModemsEvent callback);
-
         void SetGetDevicesCancelledListener(int callbackPointer);
 
         void RemoveGetMachinesListener();
@@ -64,5 +57,12 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Tells the caller whether the connection has to go through a VPN tunnel.
         /// </summary>
         bool MustUseVpnTunnel();
+
+        /// <summary>
+        /// Managed delegate overloads of the two integer pointer registrations above.
+        /// </summary>
+        void SetGetMachinesListener(Impl.Connection.SetGetLidatMachinesEvent callback);
+
+        void SetGetModemsListener(Impl.Connection.SetGetLidatModemsEvent callback);
     }
 }

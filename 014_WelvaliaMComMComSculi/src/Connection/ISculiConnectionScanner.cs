@@ -26,13 +26,6 @@ namespace Welvalia.MCom.MComSculi.Connection
         void SetPortConnectionScannerFinishEventListener(int callbackPointer);
 
         /// <summary>
-        /// Managed delegate overloads of the two integer pointer registrations above.
-        /// </summary>
-        void SetPortConnectionScannerEventListener(Impl.Connection.SculiConnectionDeviceEvent callback);
-
-        void SetPortConnectionScannerFinishEventListener(Impl.Connection.PortScannerFinishEvent callback);
-
-        /// <summary>
         /// Scan the serial port for available controllers with the preferble baudrate.
         /// Call the event method when any SPS controller is detected.
         /// </summary>
@@ -47,5 +40,12 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Stops the scanning process.
         /// </summary>
         void StopScanning();
+
+        /// <summary>
+        /// Managed delegate overloads of the two integer pointer registrations above.
+        /// </summary>
+        void SetPortConnectionScannerEventListener(Impl.Connection.SculiConnectionDeviceEvent callback);
+
+        void SetPortConnectionScannerFinishEventListener(Impl.Connection.PortScannerFinishEvent callback);
     }
 }

@@ -61,11 +61,6 @@ namespace Welvalia.MCom.MComSculi.Connection
         void SetDataReceivedEventListener(Int32 callbackPointer);
 
         /// <summary>
-        /// Managed delegate overload of SetDataReceivedEventListener(Int32).
-        /// </summary>
-        void SetDataReceivedEventListener(Impl.Connection.NativeCallback callback);
-
-        /// <summary>
         /// Gets the access level.
         /// </summary>
         String AccessLevel { get; }
@@ -74,5 +69,10 @@ namespace Welvalia.MCom.MComSculi.Connection
         /// Gets or sets the liuid of the controller.
         /// </summary>
         String Liuid { get; set; }
+
+        /// <summary>
+        /// Managed delegate overload of SetDataReceivedEventListener(Int32).
+        /// </summary>
+        void SetDataReceivedEventListener(Impl.Connection.NativeCallback callback);
     }
 }

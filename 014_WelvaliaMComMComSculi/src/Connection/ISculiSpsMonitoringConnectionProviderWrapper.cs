@@ -129,13 +129,13 @@ namespace Welvalia.MCom.MComSculi.Connection
         void SetConnectionStateChangedEventListener(SpsStateChangedEvent callbackPointer);
 
         /// <summary>
-        /// Managed delegate overload of SetAccessCodeEventListener(Int32).
-        /// </summary>
-        void SetAccessCodeEventListener(SetAccessCodeEvent callback);
-
-        /// <summary>
         /// Reports whether the controller is in emergency mode.
         /// </summary>
         Boolean IsEmergencyMode();
+
+        /// <summary>
+        /// Managed delegate overload of SetAccessCodeEventListener(Int32).
+        /// </summary>
+        void SetAccessCodeEventListener(SetAccessCodeEvent callback);
     }
 }

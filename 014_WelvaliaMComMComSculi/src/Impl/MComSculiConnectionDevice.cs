@@ -43,6 +43,7 @@ namespace Welvalia.MCom.MComSculi.Impl
             if (liuid != "")
             {
                 _state = ScanDeviceState.ScanSucceeded;
+                _liuid = liuid;
                 // Example: "PME1.ID:C:T:S:123" fills machine class, machine type, specific type
                 // and machine serial; fields past the end of the string stay null.
                 String[] split = liuid.Split(new Char[] { ':' });
@@ -241,7 +242,7 @@ namespace Welvalia.MCom.MComSculi.Impl
         }
 
         /// <summary>
-        /// Not filled by the constructor; the string passed in is not kept here.
+        /// The LIUID the constructor was given, when it was not empty.
         /// </summary>
         public string Liuid
         {

@@ -29,11 +29,6 @@ namespace Welvalia.MCom.MComSculi.Messages
 
         void SetRetrieveMessagesUec3Event(int callbackPointer);
 
-        /// <summary>
-        /// Managed delegate overload of SetRetrieveMessagesUec3Event(int).
-        /// </summary>
-        void SetRetrieveMessagesUec3Event(Impl.Messages.RetrieveMessagesUec3Event callback);
-
         void SetRetrieveVersionFileUec3Event(int callbackPointer);
 
         void SetRetrieveVersionFileUec3DownloadEvent(int callbackPointer);
@@ -100,5 +95,10 @@ namespace Welvalia.MCom.MComSculi.Messages
         /// should release them only after this call.
         /// </summary>
         void Close();
+
+        /// <summary>
+        /// Managed delegate overload of SetRetrieveMessagesUec3Event(int).
+        /// </summary>
+        void SetRetrieveMessagesUec3Event(Impl.Messages.RetrieveMessagesUec3Event callback);
     }
 }

@@ -16,6 +16,7 @@ namespace SculiPlugin
         public override void RegisterPluginFactory()
         {
             Sculi.RegisterPluginFactory(ExamplePluginFactory.Singleton());
+            Sculi.RegisterPluginFactory(ExampleOfflinePluginFactory.Singleton());
         }
     }
 

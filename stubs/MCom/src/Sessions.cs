@@ -437,6 +437,9 @@ namespace Welvalia.MCom.CommunicationLayer.Impl
                 // The Lidat bridge is the simulated controller named by MCOM_LIDAT_BRIDGE (host:port).
                 string bridge = Environment.GetEnvironmentVariable("MCOM_LIDAT_BRIDGE") ?? "127.0.0.1:5012";
                 var parts = bridge.Split(':');
+                // The bridge connects only a machine it lists (the status entry is none).
+                if (!RetrieveLidatMachines(null, token, null).Result.Any(m => m.Identifier == shortLiuid && !m.MachineType.Contains("Status")))
+                    throw new Welvalia.MCom.MComRuntimeError(ConnectionError.UnknownTeleserviceBridgeError, "no machine " + shortLiuid + " at the Lidat bridge");
                 _connectionService.ConnectionType = ConnectionType.Teleservice;
                 _connectionService.PrepareConnectEthernet(parts[0], int.Parse(parts[1], CultureInfo.InvariantCulture), false, pathToLicenseFile, null, eTokenPassword);
                 token.ThrowIfCancellationRequested();

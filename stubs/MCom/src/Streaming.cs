@@ -233,10 +233,10 @@ namespace Welvalia.MCom.CommunicationLayer.Impl.Web
                         {
                             Liuid = hello[0],
                             ControllerClass = hello[1],
-                            MachineClass = hello[2],
-                            MachineType = liuid.Length > 3 ? liuid[3] : "",
-                            MachineSerialNumber = liuid.Length > 6 ? liuid[6] : "",
-                            ControllerSerialNumber = liuid.Length > 6 ? liuid[6] : "",
+                            MachineClass = liuid.Length > 1 ? liuid[1] : "",
+                            MachineType = liuid.Length > 2 ? liuid[2] : "",
+                            MachineSerialNumber = liuid.Length > 4 ? liuid[4] : "",
+                            ControllerSerialNumber = liuid.Length > 7 ? liuid[7] : "",
                             OemName = "Welvalia",
                             Host = parts[0],
                             Url = "tcp://" + parts[0] + ":" + port

@@ -1,8 +1,10 @@
 // Stand-in for the Sculi host program (the COM server that BootBase.Sculi creates from CLSID
-// B19D28A6-7696-406B-94AD-E721A0D7171C). Start: SculiHost <plug-in assembly> <Boot ProgId> [setting ids...]
+// B19D28A6-7696-406B-94AD-E721A0D7171C). Start: SculiHost <plug-in assembly> <Boot ProgId> [setting ids...] [-- files...]
 // It hands itself to BootBase as COM activation would, creates the plug-in's Boot class, then for
-// each registered factory creates its plug-in and prints its values, actions and setting values.
+// each registered factory creates its plug-in and prints its values, actions and setting values;
+// for an offline factory it also prints the file filter and loads each file into its offline plug-in.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -17,13 +19,20 @@ namespace SculiHost
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: SculiHost <plug-in assembly> <Boot ProgId> [setting ids...]");
+                Console.Error.WriteLine("usage: SculiHost <plug-in assembly> <Boot ProgId> [setting ids...] [-- files for offline plug-ins...]");
                 return 1;
             }
+            string[] settingIds = args.Skip(2).TakeWhile(a => a != "--").ToArray();
+            string[] files = args.SkipWhile(a => a != "--").Skip(1).ToArray();
             SculiHost host = Start(args[0], args[1]);
             foreach (ISculiPluginFactory factory in host.Factories)
             {
-                Print(host, factory, args.Skip(2).ToArray());
+                Print(host, factory, settingIds);
+                ISculiOfflinePluginFactory offline = factory as ISculiOfflinePluginFactory;
+                if (offline != null)
+                {
+                    PrintOffline(host, offline, files);
+                }
             }
             return 0;
         }
@@ -65,6 +74,31 @@ namespace SculiHost
                 {
                     Console.WriteLine("  Setting [{0}] = {1}", id, configurable.GetSettingValue(id));
                 }
+            }
+        }
+
+        private static void PrintOffline(ISculi host, ISculiOfflinePluginFactory factory, string[] files)
+        {
+            foreach (string ext in factory.GetFileExtensions().Split(';'))
+            {
+                Console.WriteLine("  File filter: {0} (*.{1})", factory.GetFileDescription(ext), ext);
+            }
+            ISculiOfflinePlugin plugin = (ISculiOfflinePlugin)factory.CreateOfflinePlugin(host);
+            Console.WriteLine("Offline plugin {0}: NeedContext={1}", ((ISculiPlugin)plugin).Name, plugin.NeedContext);
+            foreach (string file in files)
+            {
+                Console.WriteLine("  Load {0}: {1}", file, Load(plugin, file));
+            }
+        }
+
+        /// <summary>
+        /// Hands the offline plug-in's Load the file as a COM stream, as the host does when it opens a recorded file.
+        /// </summary>
+        public static bool Load(ISculiOfflinePlugin plugin, string path)
+        {
+            using (FileStream file = File.OpenRead(path))
+            {
+                return plugin.Load(new FileIStream(file));
             }
         }
 

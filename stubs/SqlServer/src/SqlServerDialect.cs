@@ -23,6 +23,9 @@ namespace SqlServerStandIn
                 "(SELECT Id AS [KEY], FreeTextRank($2, $3) AS RANK FROM $1 WHERE FreeTextRank($2, $3) > 0)"),
             (new Regex($@"\bCONTAINSTABLE\(\s*({Name})\s*,\s*(\w+)\s*,\s*(@\w+)\s*\)", Options),
                 "(SELECT Id AS [KEY], ContainsRank($2, $3) AS RANK FROM $1 WHERE ContainsRank($2, $3) > 0)"),
+            // FROM t JOIN (…) AS s ON Id = …: SQL Server binds a bare Id in that ON to the tables joined so
+            // far (t; s has no Id), SQLite to every table of the FROM, so later joins make it ambiguous
+            (new Regex($@"\bFROM\s+({Name})(\s+JOIN\s+\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)\s+AS\s+\w+\s+ON\s+)Id\b", Options), "FROM $1$2$1.Id"),
             (new Regex(@"\bISNULL\(", Options), "IFNULL("),
             // what the SQLite EF6 provider emits for the rows an update touched
             (new Regex(@"\blast_rows_affected\(\)", Options), "changes()"),

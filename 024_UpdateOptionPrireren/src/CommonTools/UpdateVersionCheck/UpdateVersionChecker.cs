@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
+using SharpCompress.Compressors.Xz;
 
 namespace UpdateOptionPrireren.CommonTools.UpdateVersionCheck
 {
@@ -27,7 +28,7 @@ namespace UpdateOptionPrireren.CommonTools.UpdateVersionCheck
             return version >= MinSecureBootVersion;
         }
 
-        // A .deb is an ar archive ("!<arch>\n", then 60-byte member headers) holding control.tar[.gz].
+        // A .deb is an ar archive ("!<arch>\n", then 60-byte member headers) holding control.tar[.gz|.xz].
         private static Version ReadPackageVersion(string packagePath)
         {
             using (var reader = new BinaryReader(File.OpenRead(packagePath), Encoding.ASCII))
@@ -44,11 +45,13 @@ namespace UpdateOptionPrireren.CommonTools.UpdateVersionCheck
                     if (size % 2 == 1)
                         reader.ReadByte();
 
-                    if (name == "control.tar" || name == "control.tar.gz")
+                    if (name == "control.tar" || name == "control.tar.gz" || name == "control.tar.xz")
                     {
                         Stream tar = new MemoryStream(member);
                         if (name.EndsWith(".gz"))
                             tar = new GZipInputStream(tar);
+                        else if (name.EndsWith(".xz"))
+                            tar = new XZStream(tar);
                         return ReadControlVersion(tar, packagePath);
                     }
                 }
