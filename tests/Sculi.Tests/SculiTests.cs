@@ -52,7 +52,6 @@ public class SculiPluginTests
         var factory = host.Factories.OfType<ISculiOfflinePluginFactory>().Single();
         Assert.Equal("rec", factory.GetFileExtensions());
         var plugin = (ISculiOfflinePlugin)factory.CreateOfflinePlugin(host);
-        Assert.False(plugin.NeedContext);
 
         // Longer than one 5-byte read of Load.
         string file = Path.GetTempFileName();

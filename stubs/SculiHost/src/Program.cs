@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Welvalia.MCom.Internal;
 using Welvalia.Sculi;
 using Welvalia.Sculi.Framework;
 
@@ -96,9 +97,12 @@ namespace SculiHost
         /// </summary>
         public static bool Load(ISculiOfflinePlugin plugin, string path)
         {
-            using (FileStream file = File.OpenRead(path))
+            using (SculiStream stream = new SculiStream())
             {
-                return plugin.Load(new FileIStream(file));
+                byte[] content = File.ReadAllBytes(path);
+                stream.Write(content, 0, content.Length);
+                stream.Position = 0;
+                return plugin.Load(stream);
             }
         }
 
