@@ -37,8 +37,15 @@ namespace Cross.Developer
         public static void WriteSettings(Stream stream)
         {
             var serializer = new DataContractSerializer(typeof(DevelopersSettingsModel));
-            var developerSettings = new DevelopersSettingsModel();
-            // Always writes the model's defaults, not the current static values.
+            var developerSettings = new DevelopersSettingsModel
+            {
+                IsDeveloperRole = IsDeveloperRole,
+                ShowPerformance = ShowPerformance,
+                DelayInMilliseconds = DelayInMilliseconds,
+                ConnectionRetries = ConnectionRetries,
+                IsTestPageVisible = IsTestPageVisible
+            };
+            // Writes the current static values.
             serializer.WriteObject(stream, developerSettings);
         }
 
