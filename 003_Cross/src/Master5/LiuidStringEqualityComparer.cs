@@ -11,8 +11,8 @@ namespace Cross.Master5
 
         public override bool Equals(string x, string y)
         {
-            // A null or empty x counts as equal to anything, so this comparison is not symmetric.
-            return string.IsNullOrEmpty(x) || x.Equals(y);
+            // A null or empty string counts as equal only to another null or empty string.
+            return string.IsNullOrEmpty(x) ? string.IsNullOrEmpty(y) : x.Equals(y);
         }
 
         public override int GetHashCode(string obj)
