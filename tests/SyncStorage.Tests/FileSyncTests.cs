@@ -16,6 +16,8 @@ namespace SyncStorage.Tests
             var repository = new SampleSyncRepository(this);
             await repository.InitAsync();
             await repository.AddOrUpdateEntryAsync(new SampleModel { MasterId = "M1", FileName = "s.csv", Size = 3, Time = Time });
+            await repository.AddOrUpdateEntryAsync(new SampleModel { MasterId = "M1", FileName = "t.csv", Size = 4, Time = Time });
+            Assert.Equal("t.csv", Assert.Single(await repository.GetAllModelsAsync()).FileName);
 
             await repository.SetSyncWithCloudFlagAsync("M1");
 

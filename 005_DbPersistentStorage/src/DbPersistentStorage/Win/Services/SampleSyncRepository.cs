@@ -74,8 +74,22 @@ namespace DbPersistentStorage.Win.Services
         {
             var connection = (SQLiteAsyncConnection)_repositoryBase.GetConnetion();
 
-            // Despite the method name this always inserts a new row and never looks for an
-            // existing one, so calling it twice for one sample leaves two rows.
+            // An existing row with the same master id is updated; otherwise a new row is inserted.
+            var masterId = model.MasterId;
+            var entry = await connection.Table<SampleSyncEntity>().Where( o => o.MasterId == masterId ).FirstOrDefaultAsync();
+
+            if (entry != null)
+            {
+                entry.DownloadTime = model.Time;
+                entry.FileName = model.FileName;
+                entry.IsSyncWithCloud = model.IsSyncWithCloud;
+                entry.Liuid = model.Liuid;
+                entry.PacketSize = model.Size;
+
+                await connection.UpdateAsync( entry );
+                return;
+            }
+
             var newEntry = new SampleSyncEntity
             {
                 DownloadTime = model.Time,
