@@ -73,14 +73,15 @@ namespace Welvalia.Sculi.Framework
 			// case.
 			if (fileDialog.FileName != "")
 			{	
-				Stream stream = (Stream)oStream;
+				System.Runtime.InteropServices.ComTypes.IStream stream = (System.Runtime.InteropServices.ComTypes.IStream)oStream;
 				FileStream file = new FileStream(fileDialog.FileName, FileMode.Create);
 				// The whole given stream is written from its beginning, whatever its current
 				// position.
-				stream.Seek(0, SeekOrigin.Begin);
+				stream.Seek(0, (int)SeekOrigin.Begin, IntPtr.Zero);
 				do
 				{
-					_byteRead = stream.Read(_byteArray, 0, _byteMaxRead);
+					stream.Read(_byteArray, _byteMaxRead, _pByteRead);
+					_byteRead = Marshal.ReadInt32(_pByteRead);
 					file.Write(_byteArray, 0, _byteRead);
 				} while (_byteMaxRead == _byteRead);
 				file.Flush();
