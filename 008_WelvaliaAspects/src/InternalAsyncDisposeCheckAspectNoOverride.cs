@@ -16,10 +16,10 @@ namespace Welvalia.Aspects
     public class InternalAsyncDisposeCheckAspectNoOverride : InternalAsyncDisposeCheckAspectBase
     {
         /// <summary>
-        /// Bound after introductions, so it points at the DisposeAsync the class had before this
+        /// Bound before introductions, so it points at the DisposeAsync the class had before this
         /// aspect introduced its own.
         /// </summary>
-        [ImportMember("DisposeAsync", Order = ImportMemberOrder.AfterIntroductions)]
+        [ImportMember("DisposeAsync", Order = ImportMemberOrder.BeforeIntroductions)]
         [UsedImplicitly]
         public Func<Task> BaseDisposeAsyncMethod;
 
@@ -34,7 +34,10 @@ namespace Welvalia.Aspects
             // ReSharper disable once SuppressFinalizeForCallToSelf
             GC.SuppressFinalize(this.Instance);
 
-            await this.BaseDisposeAsyncMethod();
+            if (this.BaseDisposeAsyncMethod != null)
+            {
+                await this.BaseDisposeAsyncMethod();
+            }
             this.IsDisposedBackField = true;
         }
     }
