@@ -15,10 +15,10 @@ namespace Welvalia.Aspects
     public class InternalSyncDisposeCheckAspectNoOverride : InternalSyncDisposeCheckAspectBase
     {
         /// <summary>
-        /// Bound after introductions, so it refers to the inherited Dispose(bool) rather than the
+        /// Bound before introductions, so it refers to the inherited Dispose(bool) rather than the
         /// one introduced below.
         /// </summary>
-        [ImportMember(nameof(Dispose), Order = ImportMemberOrder.AfterIntroductions)]
+        [ImportMember(nameof(Dispose), Order = ImportMemberOrder.BeforeIntroductions)]
         [UsedImplicitly]
         public Action<bool> BaseDisposeMethod;
 
