@@ -37,8 +37,8 @@ namespace Welvalia.Aspects
         public override bool CompileTimeValidate(MethodBase method)
         {
             if (!base.CompileTimeValidate(method)) return false;
-            // Accessors, operators and other special-name methods are skipped entirely.
-            if (method.IsSpecialName) return false;
+            // Accessors, operators and other special-name methods, except constructors, are skipped entirely.
+            if (method.IsSpecialName && !method.IsConstructor) return false;
          
             var methodInfo = method as MethodInfo;
             // Applies when the return type can hold null but is not marked nullable, or when some
