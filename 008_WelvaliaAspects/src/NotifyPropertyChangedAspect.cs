@@ -58,9 +58,20 @@ namespace Welvalia.Aspects
 
             // The event is raised only after the value is stored, so handlers see the new value.
             args.ProceedSetValue();
-            // Throws NullReferenceException if the target type has no RaisePropertyChanged member
+            // Falls back to the introduced PropertyChanged event if the target type has no RaisePropertyChanged member
             // to import, since the import is not required.
-            this.RaisePropertyChangedMethod.Invoke(args.Location.Name);
+            if (this.RaisePropertyChangedMethod != null)
+            {
+                this.RaisePropertyChangedMethod.Invoke(args.Location.Name);
+            }
+            else
+            {
+                var handler = this.PropertyChanged;
+                if (handler != null)
+                {
+                    handler(args.Instance, new PropertyChangedEventArgs(args.Location.Name));
+                }
+            }
         }
 
         private static IEnumerable<PropertyInfo> SelectNotifyProperties(Type type)
