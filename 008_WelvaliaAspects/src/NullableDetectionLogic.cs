@@ -117,9 +117,8 @@ namespace Welvalia.Aspects
                     type != null;
                     type = type.BaseType)
                 {
-                    // Only non-public instance methods of base types are searched, so a public
-                    // virtual in a base class is not found here.
-                    baseMethod = type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).FirstOrDefault(
+                    // Both public and non-public instance methods of base types are searched.
+                    baseMethod = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(
                         parentMethod => string.Equals(parentMethod.Name, methodInfo.Name, StringComparison.Ordinal) &&
                                       parentMethod.GetParameters().Select(x => x.ParameterType).SequenceEqual(methodInfo.GetParameters().Select(x => x.ParameterType)));
 
