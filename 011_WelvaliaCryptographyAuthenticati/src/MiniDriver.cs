@@ -50,7 +50,14 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
         /// </summary>
         ~MiniDriver()
         {
-            this.Dispose(false);
+            try
+            {
+                this.Dispose(false);
+            }
+            catch (Exception)
+            {
+                // Exceptions must not leave the finalizer thread.
+            }
         }
 
         private delegate uint CardAcquireContext(IntPtr pCardData, int dwFlags);
@@ -192,7 +199,7 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
         /// <returns>Filename of the minidriver library</returns>
         private static string GetMiniDriverDllName(IntPtr context, string cardName)
         {
-            var pbCardName = Encoding.ASCII.GetBytes(cardName);
+            var pbCardName = Encoding.ASCII.GetBytes(cardName + "\0");
 
             const uint dwProviderId = 0x80000001;
 
@@ -202,11 +209,11 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
             PInvoke.SCardGetCardTypeProviderName(context, pbCardName, dwProviderId, null, ref dwLen);
 
             //https://docs.microsoft.com/en-us/windows/win32/api/winscard/nf-winscard-scardgetcardtypeprovidernamew
-            //the provided buffer should be size of (dwLen - 1)
-            var buf = new byte[dwLen - 1];
+            //the provided buffer must hold dwLen characters, including the terminating zero
+            var buf = new byte[dwLen];
 
             PInvoke.SCardGetCardTypeProviderName(context, pbCardName, dwProviderId, buf, ref dwLen);
-            return Encoding.ASCII.GetString(buf);
+            return Encoding.ASCII.GetString(buf).TrimEnd('\0');
         }
 
         /// <summary>
@@ -325,9 +332,13 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
             // it holds the card handle and the CryptMem pointers. The card is disconnected next,
             // and the libraries are freed last, since the context's function pointers point into
             // the loaded driver DLL.
-            this.cardData.Dispose();
+            var data = this.cardData;
+            this.cardData = new Disposable<Card_Data>();
+            data.Dispose();
 
-            this.cardConnection.Dispose();
+            var connection = this.cardConnection;
+            this.cardConnection = new Disposable<IntPtr>();
+            connection.Dispose();
 
             this.handles.Dispose();
         }
@@ -337,7 +348,7 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
         /// </summary>
         [SuppressMessage("StyleCop.CSharp.NamingRules", "SA1307:Accessible fields should begin with upper-case letter", Justification = "Reviewed. Suppression is OK here.")]
         [SuppressMessage("StyleCop.CSharp.OrderingRules", "SA1214:Readonly fields should appear before non-readonly fields", Justification = "Fields order is important")]
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        [StructLayout(LayoutKind.Sequential)]
         private struct Card_Data : IDisposable
         {
             public int dwVersion;
