@@ -253,15 +253,14 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
                 PInvoke.SCardGetCardTypeProviderName(smartcardScopeContext, cardName, 2u, null, ref size),
                 "Could not get list Cards size while retrieving cards name");
 
-            // One byte smaller than the reported size, so the terminating NUL is left out of the
-            // returned name. Because size is still passed unchanged, the second call is given a
-            // length larger than the array.
-            var result = new byte[size - 1];
+            // The buffer holds the full reported size; the terminating NUL is left out of the
+            // returned name.
+            var result = new byte[size];
             SCardExecutionErrorService.Verify(
                 PInvoke.SCardGetCardTypeProviderName(smartcardScopeContext, cardName, 2u, result, ref size),
                 "Could not get list Cards while retrieving cards name");
 
-            return result;
+            return result.Take(result.Length - 1).ToArray();
         }
 
         /// <summary>
