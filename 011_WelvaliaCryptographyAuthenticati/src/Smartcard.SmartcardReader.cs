@@ -56,11 +56,16 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
             UpdateState();
 
             // The name and the smartcard object are refreshed only while a card is present; after
-            // removal the previous SmartcardName and Smartcard stay as they were.
+            // removal SmartcardName and Smartcard are cleared.
             if (State.EventStates.HasFlag(SCardStates.Values.SCARD_STATE_PRESENT))
             {
                 UpdateSmartcardName();
                 UpdateSmartcard();
+            }
+            else
+            {
+                SmartcardName = null;
+                Smartcard = null;
             }
         }
 
