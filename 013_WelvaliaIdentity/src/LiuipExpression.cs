@@ -102,10 +102,12 @@ public class LiuipExpression
 
     internal static LiuipExpression OpPlus(LiuipExpression term1, LiuipExpression term2)
     {
-        // Only the first term of the right operand is appended, and the left operand is changed
-        // and returned rather than copied.
-        term1.terms.Add(term2.terms[0]);
-        return term1;
+        // All terms of both operands are copied into a new instance; neither operand is changed.
+        var result = new LiuipExpression(term1.terms[0]);
+        result.terms.Clear();
+        result.terms.AddRange(term1.terms);
+        result.terms.AddRange(term2.terms);
+        return result;
     }
 
     /// <summary>
