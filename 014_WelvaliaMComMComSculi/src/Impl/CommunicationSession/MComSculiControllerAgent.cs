@@ -43,8 +43,8 @@ namespace Welvalia.MCom.MComSculi.Impl.CommunicationSession
             {
                 _controllerAgent = new ControllerAgent();
             }
-            // The handler is attached on every call, so triggering twice on one agent delivers
-            // each event twice.
+            // The handler is detached before being attached, so it stays subscribed only once.
+            _controllerAgent.OnNewControllerEvent -= OnControllerChangeEvent;
             _controllerAgent.OnNewControllerEvent += OnControllerChangeEvent;
 
             _controllerAgent.Trigger();
