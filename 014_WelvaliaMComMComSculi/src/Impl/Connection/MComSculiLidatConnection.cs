@@ -114,9 +114,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         /// </summary>
         public void CancelReadingDevices()
         {
-            // _readingLidatDevices is never set to true in this class and each retrieval creates
-            // its own token source, so this condition stays false unless something else sets both
-            // fields.
+            // Both fields are set when a machine retrieval starts.
             if (_readingLidatDevices && _cancellationTokenSource != null)
             {
                 _cancellationTokenSource.Cancel();
@@ -127,9 +125,10 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         {
             try
             {
-                // A local source rather than the field, so CancelReadingDevices cannot reach this
-                // request.
+                // The source is kept in the field so CancelReadingDevices can reach this request.
                 var cts = new CancellationTokenSource();
+                _cancellationTokenSource = cts;
+                _readingLidatDevices = true;
 
                 var task = _communicationSession.GetCommunicationService().RetrieveLidatMachines(machineFilter, cts.Token, password);
 
@@ -145,13 +144,13 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                     }
                     else
                     {
-                        SignalError(t.Exception);
+                        SignalError(t.Exception, true);
                     }
                 }, cts.Token);
             }
             catch (Exception ex)
             {
-                SignalError(ex);
+                SignalError(ex, true);
             }
         }
 
@@ -186,6 +185,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
 
         void SignalError(Exception exception)
         {
+            SignalError(exception, false);
+        }
+
+        private void SignalError(Exception exception, bool isMachine)
+        {
             MComRuntimeError error;
 
             // Only errors wrapped once, as a task's AggregateException around an MComException,
@@ -205,9 +209,16 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
 
             try
             {
-                // Errors from machine retrieval are also reported through the modems listener; if
-                // that listener is not set, the resulting exception is caught and logged.
-                _lidatGetModemsEvent.Invoke(null, new MComSculiRunTimeError(error));
+                // Errors are reported through the listener of the failed retrieval; if that
+                // listener is not set, the resulting exception is caught and logged.
+                if (isMachine)
+                {
+                    _lidatGetMachinesEvent.Invoke(null, new MComSculiRunTimeError(error));
+                }
+                else
+                {
+                    _lidatGetModemsEvent.Invoke(null, new MComSculiRunTimeError(error));
+                }
             }
             catch (Exception ex)
             {
