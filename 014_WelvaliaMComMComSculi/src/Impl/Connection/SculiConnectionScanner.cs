@@ -152,7 +152,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                 {
                     _sculiConnectionDeviceEvent(device);
                     //start scanning device
-                    if (ConnectSerial(portNumber, 19200, 1000, 2))
+                    if (ConnectSerial(portNumber, device[0].Baudrate, 1000, 2))
                     {
                         return true;
                     }
@@ -364,10 +364,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             try
             {
                 var task = spsMonitoringSession.GetConnectionService().ConnectEthernetAsync(ip, 5012);
-                // Waits up to 10 seconds; a task still running then is not faulted and so is
-                // reported as found.
-                task.Wait(10000);
-                if (!task.IsFaulted)
+                // Waits up to 10 seconds; a task still running then is not reported as found.
+                bool completed = task.Wait(10000);
+                if (completed && !task.IsFaulted)
                 {
                     MComSculiConnectionDevice[] sculiconnectionDevice =
                         CreateEthernetDevice(ip, 5012, spsMonitoringSession.GetConnectionService().Liuid);
@@ -377,17 +376,20 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                     _sculiConnectionDeviceEvent(sculiconnectionDevice);
                     return true;
                 }
-                // On a faulted connect the monitoring session is not closed here.
+                // On a faulted or unfinished connect the monitoring session is closed here.
+                spsMonitoringSession.Close();
                 return false;
             }
             catch (AggregateException e)
             {
                 Logger.GetInstance().Info(this, "Ethernet scan failed due to " + e);
+                spsMonitoringSession.Close();
                 return false;
             }
             catch (Exception e)
             {
                 Logger.GetInstance().Error(this, e.ToString());
+                spsMonitoringSession.Close();
                 return false;
             }
 
