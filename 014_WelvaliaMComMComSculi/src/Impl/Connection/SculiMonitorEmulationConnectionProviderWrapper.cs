@@ -337,9 +337,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
     {
       _enqAckTimer.Stop();
       _enqAckTimer.Elapsed -= EnqAckTimeout;
-      // The protocol logoff only runs when no connection type was prepared and the wrapper is
+      // The protocol logoff only runs when a connection type was prepared and the wrapper is
       // still connected.
-      if (_connectionType == MComConnectionType.None && _monitorConnectionState == MonitorConnectionState.CsConnected)
+      if (_connectionType != MComConnectionType.None && _monitorConnectionState == MonitorConnectionState.CsConnected)
       {
         LogOffFromProtocol();
       }
