@@ -10,6 +10,7 @@ using Welvalia.MCom.MComSculi.Impl.Utility;
 using Welvalia.MCom.SpsMonitoring;
 using System.IO.Ports;
 using System.Text;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using Welvalia.MCom.MComSculi.Connection;
 using Welvalia.MCom.ConnectionLayer.Util;
@@ -80,7 +81,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
 
         /// <summary>
         /// Accepts both ',' and '.' as the decimal separator, because ',' is replaced before
-        /// parsing. Parsing still uses the current culture. Input that does not parse leaves the
+        /// parsing. Parsing uses the invariant culture. Input that does not parse leaves the
         /// previous factor in place. A factor of exactly 1 makes the Prepare*Timeouts methods leave
         /// every timeout unchanged.
         /// </summary>
@@ -88,7 +89,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         {
             connectionTimeoutFactor = connectionTimeoutFactor.Replace(',', '.');
 
-            if (double.TryParse(connectionTimeoutFactor, out double timeout))
+            if (double.TryParse(connectionTimeoutFactor, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double timeout))
             {
                 _connectionTimeoutFactor = timeout;
             }
@@ -328,8 +329,14 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             }
             catch (Exception exception)
             {
-                MComException runtimeError = (MComException)exception.InnerException;
-                FireConnectionStateChangedEvent(MComSculiConnectionState.Error, new MComSculiRunTimeError(runtimeError.RuntimeError));
+                if (exception.InnerException is MComException runtimeError)
+                {
+                    FireConnectionStateChangedEvent(MComSculiConnectionState.Error, new MComSculiRunTimeError(runtimeError.RuntimeError));
+                }
+                else
+                {
+                    FireConnectionStateChangedEvent(MComSculiConnectionState.Error, new MComSculiRunTimeError(new MComRuntimeError(ConnectionError.SocketErrorInternalError)));
+                }
             }            
         }
 
