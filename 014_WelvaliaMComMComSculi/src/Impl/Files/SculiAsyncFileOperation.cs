@@ -10,13 +10,13 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
     class SculiAsyncFileOperation : ISculiAsyncFileOperation
     {
         /// <summary>
-        /// These fields are static, so size, time and status are shared by all instances. Creating
-        /// a new instance resets size and status for all of them.
+        /// These fields hold size, time and status for this instance only. Creating
+        /// a new instance resets size and status for that instance.
         /// </summary>
-        static private ulong _currentSize = 0;
-        static private ulong _totalSize = 0;
-        static uint _elapsedTime = 0;
-        static private TSculiAsyncFileOperationStatus _fileOperationState;
+        private ulong _currentSize = 0;
+        private ulong _totalSize = 0;
+        uint _elapsedTime = 0;
+        private TSculiAsyncFileOperationStatus _fileOperationState;
         private CancellationTokenSource _cancellationTokenSource;
         private string _fileName;
         private string _fullPath;
