@@ -55,7 +55,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         // find nothing to update.
         case ConnectionState.DisConnected:
           //Alle Downloads abbrechen
-          AsyncOperationList.Clear();
+          lock (AsyncOperationList) AsyncOperationList.Clear();
           break;
         // Disconnecting stops directory copies between entries. Nothing here resets the flag.
         case ConnectionState.Disconnecting:
@@ -114,7 +114,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       // events can update them.
       cancellationTokenSource.Token.Register(() => FileTransferCancelled(asyncOperation));
       asyncOperation.CancellationTokenSource = cancellationTokenSource;
-      this.AsyncOperationList[asyncOperation.FullPath()] = asyncOperation;
+      lock (AsyncOperationList) this.AsyncOperationList[asyncOperation.FullPath()] = asyncOperation;
 
       try
       {
@@ -147,6 +147,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       // Clears any cancel left over from an earlier copy. The callback is bound only on the first
       // call, so a different pointer passed later is ignored.
       _Canceled = false;
+      _Disconnecting = false;
       if (_CopyDirCallBack == null)
         _CopyDirCallBack = (CopyDirCallBack)Marshal.GetDelegateForFunctionPointer(new IntPtr(CallbackPointer), typeof(CopyDirCallBack));
 
@@ -266,7 +267,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
             // reports progress through the callback, so the host sees one step per top-level
             // entry. The prefetched content is not used here; the recursion lists the children
             // again.
-            task.ContinueWith((t) => DoInternalCopyDir(Kind, Item, cfCard, DirSource, DirDest, Level + 1));
+            task.ContinueWith((t) => DoInternalCopyDir(Kind, Item, cfCard, DirSource, DirDest, Level + 1)).Wait();
             task.Wait();
           }
           else
@@ -299,7 +300,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       SculiAsyncFileOperation asyncOperation = new SculiAsyncFileOperation();
       asyncOperation.SetFileInfo(controllerPath);
 
-      AsyncOperationList[asyncOperation.FullPath()] = asyncOperation;
+      lock (AsyncOperationList) AsyncOperationList[asyncOperation.FullPath()] = asyncOperation;
       var cancellationTokenSource = new System.Threading.CancellationTokenSource();
       asyncOperation.CancellationTokenSource = cancellationTokenSource;
 
@@ -384,26 +385,29 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         {
           byte[] bytes = task.Result.Content.GetBuffer();
           string content = Decompress(bytes);
-          _retrieveFileContentEvent(content, 100, null);
+          if (_retrieveFileContentEvent != null)
+            _retrieveFileContentEvent(content, 100, null);
           asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoTerminated);
         }
         else
         {
-          // The content callback is invoked without a null check, so
-          // SetRetrieveFileContenEventListener must be called before any asynchronous content
-          // download.
+          // The content callback is skipped when SetRetrieveFileContenEventListener has not been
+          // called.
           MComException err = task.Exception.InnerException as MComException;
-          _retrieveFileContentEvent("", 100, new MComSculiRunTimeError(err.RuntimeError));
+          if (_retrieveFileContentEvent != null)
+            _retrieveFileContentEvent("", 100, ToRunTimeError(err));
           asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoUnknownError);
         }
       }
       catch (AggregateException e)
       {
         MComException err = e.InnerException as MComException;
-        _retrieveFileContentEvent("", 100, new MComSculiRunTimeError(err.RuntimeError));
+        if (_retrieveFileContentEvent != null)
+          _retrieveFileContentEvent("", 100, ToRunTimeError(err));
         asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoUnknownError);
       }
 
+      lock (AsyncOperationList)
       if (AsyncOperationList.ContainsKey(asyncOperation.FullPath()))
       {
         AsyncOperationList.Remove(asyncOperation.FullPath());
@@ -472,6 +476,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
               // The operation is registered under its full path before the transfer starts,
               // because FileOperationEvent finds the operation by path to report progress. A cache
               // hit never registers and gets no progress events.
+              lock (AsyncOperationList)
               AsyncOperationList[asyncOperation.FullPath()] = asyncOperation;               
               task = fileService.RetrieveFileContentAsync(downloadPath, cancellationTokenSource.Token, FileOperationEvent);
               // Waits for the transfer, so this call blocks the caller. The continuation then
@@ -485,6 +490,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       }
       catch
       {
+        lock (AsyncOperationList)
         if (AsyncOperationList.ContainsKey(asyncOperation.FullPath()))
         {
           AsyncOperationList.Remove(asyncOperation.FullPath());
@@ -566,6 +572,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       }
       // Always removes the entry, on success or failure, so later progress events for this path
       // are ignored.
+      lock (AsyncOperationList)
       if (AsyncOperationList.ContainsKey(asyncOperation.FullPath()))
       {
         AsyncOperationList.Remove(asyncOperation.FullPath());
@@ -608,7 +615,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
 
           // Upload operations are keyed by the local file name. This is the same name
           // PostFileUpload removes when the transfer ends.
-          AsyncOperationList[localFileName] = asyncOperation;
+          lock (AsyncOperationList) AsyncOperationList[localFileName] = asyncOperation;
 
           var cancellationTokenSource = new System.Threading.CancellationTokenSource();
           asyncOperation.CancellationTokenSource = cancellationTokenSource;
@@ -650,7 +657,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         task.Wait();
         var tmp = task.Result.Content;
         SculiStream fileSculiStream = new SculiStream();
-        fileSculiStream.Write(tmp.GetBuffer(), 0, tmp.GetBuffer().Length);
+        fileSculiStream.Write(tmp.GetBuffer(), 0, (int)tmp.Length);
           
         return fileSculiStream;
       }
@@ -680,7 +687,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
             var responeContent = Decompress(task.Result.Content.GetBuffer());
             return responeContent;
           }
-          return System.Text.Encoding.ASCII.GetString(task.Result.Content.GetBuffer());
+          return System.Text.Encoding.ASCII.GetString(task.Result.Content.GetBuffer(), 0, (int)task.Result.Content.Length);
         }
         return "";
       }
@@ -725,7 +732,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         if (exception.InnerException != null)
         {
           var err = exception.InnerException as MComException;
-          _retrieveSystemInfoErrorEvent(new MComSculiRunTimeError(err.RuntimeError));
+          _retrieveSystemInfoErrorEvent(ToRunTimeError(err));
         }
         else
         {
@@ -874,7 +881,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
 
       // Registered under the qualified path so FinishedFileDelete, which removes by FullPath(),
       // can find it.
-      AsyncOperationList[fileInfo.Path.QualifiedPath] = asyncOperation;
+      lock (AsyncOperationList) AsyncOperationList[fileInfo.Path.QualifiedPath] = asyncOperation;
 
       try
       {
@@ -1103,7 +1110,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       }
       catch (AggregateException exception)
       {
-        AsyncOperationList.Remove(source.QualifiedPath);
+        lock (AsyncOperationList) AsyncOperationList.Remove(source.QualifiedPath);
         if (!isSourceDirectory)
         {
           DispatchException(exception, "Error could not copy file " + source.QualifiedPath + ".");
@@ -1272,10 +1279,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
 
     private void OnVolumeTimerTimeout(object sender, ElapsedEventArgs e)
     {
-      // While disconnected the timer is not restarted, so periodic refresh stops until
-      // StartUpdatingVolumes is called again with no timer.
+      // While disconnected no update runs and the timer is restarted to try again later.
       if (_sculiCommunicationSessionProvider.GetConnectionProvider().Connected)
         DoUpdateVolume(true);
+      else
+        _volumeTimer.Start();
       
     }
 
@@ -1469,7 +1477,10 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       long currentSize)
     {
       SculiAsyncFileOperation asyncOperation;
-      if (AsyncOperationList.TryGetValue(filePath, out asyncOperation))
+      bool found;
+      lock (AsyncOperationList)
+        found = AsyncOperationList.TryGetValue(filePath, out asyncOperation);
+      if (found)
       {
         switch (state) {
           case Welvalia.MCom.SpsMonitoring.Files.FileOperationState.Cancelled:
@@ -1491,7 +1502,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
     {
       try
       {
-        AsyncOperationList.Remove(localFileName);
+        lock (AsyncOperationList) AsyncOperationList.Remove(localFileName);
         if (task.IsFaulted)
         {
           asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoUnknownError);
@@ -1542,7 +1553,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       }
       // Removes the entry by FileName(), while other paths register by FullPath() or by the local
       // file name. The key used here must match the one used at registration.
-      AsyncOperationList.Remove(asyncOperation.FileName());
+      lock (AsyncOperationList) AsyncOperationList.Remove(asyncOperation.FileName());
     }
 
     private void FinishedFileDelete(SculiAsyncFileOperation asyncOperation)
@@ -1555,7 +1566,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       {
         asyncOperation.SetStatus(TSculiAsyncFileOperationStatus.efoUnknownError);
       }
-      AsyncOperationList.Remove(asyncOperation.FullPath());
+      lock (AsyncOperationList) AsyncOperationList.Remove(asyncOperation.FullPath());
     }
 
     internal Int32 ItemCount(Welvalia.MCom.SpsMonitoring.Files.IMComFile mComFile)
@@ -1688,7 +1699,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       if (_fileHandlingExceptionEvent != null)
       {
         MComException err = exception.InnerException as MComException;
-        _fileHandlingExceptionEvent(new MComSculiRunTimeError(err.RuntimeError));
+        _fileHandlingExceptionEvent(err != null ? new MComSculiRunTimeError(err.RuntimeError) : new MComSculiRunTimeError(new CommunicationLayer.MComRuntimeError(new CommunicationLayer.Util.MComError("", "", 0, message, "", ""), exception)));
       }
       else
       {
@@ -1764,6 +1775,13 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
       {
         DispatchException(exception, message);
       }
+    }
+
+    private static MComSculiRunTimeError ToRunTimeError(MComException err)
+    {
+      if (err != null)
+        return new MComSculiRunTimeError(err.RuntimeError);
+      return new MComSculiRunTimeError(new MCom.CommunicationLayer.MComRuntimeError(CommunicationLayer.Util.CommunicationError.ErrorProcessingCommand));
     }
 
     public bool Connected()
