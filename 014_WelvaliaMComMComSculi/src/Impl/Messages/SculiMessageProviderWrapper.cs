@@ -30,10 +30,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
     public class SculiMessageProviderWrapper : ISculiMessageProviderWrapper
     {
         /// <summary>
-        /// This field is static, so every instance shares the session that was passed in last. A
-        /// second wrapper replaces it for the first one too.
+        /// Each instance keeps the session that was passed to its own constructor.
         /// </summary>
-        private static Welvalia.MCom.SpsMonitoring.ICommunicationSession _communicationSession;
+        private Welvalia.MCom.SpsMonitoring.ICommunicationSession _communicationSession;
         private RetrieveMessagesEvent _retrieveMessagesEvent = null;
         private RetrieveMessagesUec3DownloadEvent _retrieveMessagesUec3DownloadEvent = null;
         private RetrieveMessagesUec3Event _retrieveMessagesUec3Event = null;
@@ -149,8 +148,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
             {
                 if (_messageAgent != null)
                 {
-                    // This adds the handler again instead of removing it. Each call subscribes
-                    // OnNewMessage once more to the stopped agent.
+                    // The handler is removed before it is added, so OnNewMessage stays subscribed
+                    // exactly once to the stopped agent.
+                    _messageAgent.OnNewMessageEvent -= OnNewMessage;
                     _messageAgent.OnNewMessageEvent += OnNewMessage;
                     _messageAgent.Stop();
                 }
@@ -279,8 +279,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
                     {
                         Logger.GetInstance().Info(this, "Range=" + args.LowerIndex + "->" + args.UpperIndex);
                         // The finishing event carries no packet. If a request is waiting when it
-                        // arrives, the Dequeue below finds an empty _historyMessages and throws
-                        // InvalidOperationException.
+                        // arrives and no packet is queued, it is answered with empty XML below.
                         _historyMessages.Enqueue(args.MessagesAsString);
                     }
                     // At most one request is answered per event. Packets that arrive while no
@@ -288,7 +287,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
                     if (_messageHistoryOrderList.Count > 0)
                     {
                         Logger.GetInstance().Info(this, "Confirm async operation object");
-                        var xmlMessages = _historyMessages.Dequeue();
+                        var xmlMessages = _historyMessages.Count > 0 ? _historyMessages.Dequeue() : "";
                         var op = _messageHistoryOrderList.Dequeue();
                         op.XmlNewEvents = xmlMessages;
                         op.State = TSculiAsyncOperationState.earTerminated;
