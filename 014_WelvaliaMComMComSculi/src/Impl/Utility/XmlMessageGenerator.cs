@@ -185,12 +185,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Utility
             // example, 6 fields give name index 4 with level 3, then name 2 with level 1.
             int priorityIndex = priorityArray.Count() - 2;
 
-            while (priorityIndex > -1)
+            while (priorityIndex > 0)
             {
                 XmlElement pNode = CreateNodeAndAppend(doc, prioritiesNode, "Priority");
                 int levelWithoutQuotes;
-                // When the count is odd, the loop reaches index 0, and index -1 throws, which
-                // aborts the whole parse.
+                // The loop stops before index 0, so the level index never goes below 0.
                 if (Int32.TryParse(priorityArray[priorityIndex - 1], out levelWithoutQuotes))
                 {
                     _priorityList.Add(levelWithoutQuotes, priorityArray[priorityIndex]);
