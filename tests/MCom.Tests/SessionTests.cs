@@ -136,7 +136,7 @@ namespace MCom.Tests
 
     public class VariableTests
     {
-        private static ISculiVariable Write(Host host, string name, string value)
+        private static ISculiVariable Write(Host host, string name, object value)
         {
             var variable = host.Session.GetVariableProvider().RetrieveVariableInformationAsync(name);
             ((ISculiMComVariable)variable).WriteValue(value);
@@ -152,6 +152,8 @@ namespace MCom.Tests
                 host.ConnectAndLogin();
                 var provider = host.Session.GetVariableProvider();
                 provider.RegisterVariablesForUpdate(new[] { "Machine.Speed", "Machine.Name" });
+                // A value of a type that is not written does not hold back the writes after it.
+                Write(host, "Machine.Speed", 40.5f);
                 Assert.True(Write(host, "Machine.Speed", "33.25").WriteSuccess);
                 Assert.True(Write(host, "Machine.Name", "Press 7").WriteSuccess);
                 // A change on the controller itself reaches the registered variable by the update cycle.

@@ -721,7 +721,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 								case TVariableValueType.vvtString: return "%.1f";
 
 								case TVariableValueType.vvtReal:
-									var single = _peer.CurrentValue.AsFloat();
+									var single = _peer.CurrentValue != null ? _peer.CurrentValue.AsFloat() : 0f;
 									// Decimals shrink as magnitude grows. For example, 0.5 gives
 									// "%.4f", 5 gives "%.3f", 50 gives "%.2f" and 500 gives
 									// "%.1f".
@@ -740,7 +740,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 								case TVariableValueType.vvtString: return "%.1f";
 
 								case TVariableValueType.vvtReal:
-									var doub = _peer.CurrentValue.AsDouble();
+									var doub = _peer.CurrentValue != null ? _peer.CurrentValue.AsDouble() : 0.0;
 									if (Math.Abs(doub) >= 100.0) return "%.1f";
 									if (Math.Abs(doub) >= 10.0) return "%.2f";
 									if (Math.Abs(doub) >= 1.0) return "%.3f";
@@ -822,7 +822,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 								return DateTimeToTime(_peer.CurrentValue.AsDateTime());
 
 							case ParameterType.DateTimeString:
-								return _peer.CurrentValue.AsDateTimeString("yyyy-MM-ddThh:mm:ss");
+								return _peer.CurrentValue.AsDateTimeString("yyyy-MM-ddTHH:mm:ss");
 
 							default:
 								return _peer.CurrentValue.AsString();
@@ -869,7 +869,8 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 					}
 				}
 				// Only Int32, Double and String values are written. Any other runtime type, such
-				// as the DateTime or TimeSpan set for null above, falls through without a write.
+				// as the DateTime or TimeSpan set for null above, is not written and clears
+				// _isWriting.
 				switch (Type.GetTypeCode(value.GetType()))
 				{
 					case TypeCode.Int32:
@@ -883,6 +884,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 						}
 						catch (Exception e)
 						{
+							_isWriting = false;
 							Logger.GetInstance().Warning(this, "Could not write integer value:" + e);
 						}
 						break;
@@ -897,6 +899,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 						}
 						catch (Exception e)
 						{
+							_isWriting = false;
 							Logger.GetInstance().Warning(this, "Could not write float value:" + e);
 						}
 						break;
@@ -908,8 +911,12 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 						}
 						catch (Exception e)
 						{
+							_isWriting = false;
 							Logger.GetInstance().Warning(this, "Could not write string value:" + e);
 						}
+						break;
+					default:
+						_isWriting = false;
 						break;
 				}
 			}
@@ -930,9 +937,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 
 		private object DateTimeToDelphiTime(DateTime asDateTime)
 		{
-			double d1 = Convert.ToSingle(asDateTime.ToOADate());
-			double d2 = d1 / 86400.0 + 25569.0;
-			return d2;
+			return asDateTime.ToOADate();
 		}
 
 		private object AsDateTimeString(string value)
