@@ -52,6 +52,8 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
         private RegisterVariablesForUpdateEvent _registerVariablesForUpdateFinishedEvent;
         private System.Timers.Timer _registerVariableTimer;
         private System.Timers.Timer _readVariableForceStateTimer;
+        private readonly object _readForceStateLock = new object();
+        private bool _readForceStateActive;
         private bool _useAsTransparentChannel = false;
         private object _specialSculiVariablesReceipt;
         private IVariable _plcStateVariable;
@@ -278,7 +280,11 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
 
             _variableService.ForceReadingForceState();
 
-            _readVariableForceStateTimer.Start();
+            lock (_readForceStateLock)
+            {
+                if (_readForceStateActive)
+                    _readVariableForceStateTimer.Start();
+            }
         }
 
 
@@ -348,19 +354,27 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
         {
             // A new interval is applied only when the timer is not running. To change the rate,
             // call StopVariableReadForceState first.
-            if (!_readVariableForceStateTimer.Enabled)
+            lock (_readForceStateLock)
             {
-                _readVariableForceStateTimer.Interval = updateIntervall;
+                _readForceStateActive = true;
+                if (!_readVariableForceStateTimer.Enabled)
+                {
+                    _readVariableForceStateTimer.Interval = updateIntervall;
 
-                _readVariableForceStateTimer.Enabled = true;
+                    _readVariableForceStateTimer.Enabled = true;
+                }
             }
         }
 
         public void StopVariableReadForceState()
         {
-            if (_readVariableForceStateTimer.Enabled)
+            lock (_readForceStateLock)
             {
-                _readVariableForceStateTimer.Enabled = false;
+                _readForceStateActive = false;
+                if (_readVariableForceStateTimer.Enabled)
+                {
+                    _readVariableForceStateTimer.Enabled = false;
+                }
             }
         }
 
@@ -598,7 +612,6 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
             {
                 List<IVariableIdentifier> list = new List<IVariableIdentifier>();
                 var count = 0;
-                System.IO.TextWriter logGlobalIdentifierFile = new System.IO.StreamWriter("c:\\temp\\Identifiers.txt");
                 foreach (var identifier in identifiers)
                 {
                     IVariable variable = _variableService.GetVariableByIdentifier(new VariableIdentifier(identifier));
@@ -613,8 +626,6 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
                             _retrieveVariableInformationEvent.Invoke(count);
                     }
                 }
-
-                logGlobalIdentifierFile.Close();
 
                 try
                 {
