@@ -50,11 +50,18 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
         /// </summary>
         private void CleanUpEvent(object sender, System.Timers.ElapsedEventArgs e)
         {
-            _cleanupTimer.Stop();
-            Logger.GetInstance().Info(this, "Unregister no more used Sculi variables for receipt " + _receipt);
-            _variableService.UnregisterVariableUpdateHandler(_receipt);
-            // Clearing the receipt makes the next RegisterVariables start a fresh registration.
-            _receipt = null;
+            lock (_lock)
+            {
+                _cleanupTimer.Stop();
+                if (_receipt == null)
+                {
+                    return;
+                }
+                Logger.GetInstance().Info(this, "Unregister no more used Sculi variables for receipt " + _receipt);
+                _variableService.UnregisterVariableUpdateHandler(_receipt);
+                // Clearing the receipt makes the next RegisterVariables start a fresh registration.
+                _receipt = null;
+            }
         }
 
         public void RestartCleanUpTimer()
@@ -119,8 +126,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
             {
                 List<IVariableIdentifier> toUnregister = new List<IVariableIdentifier>();
                 // Active identifiers that are not in aList are collected. The scan starts at
-                // position 0 and goes on while the index is below both aList's count and the
-                // active count.
+                // position 0 and goes on while the index is below the active count.
                 List<IVariableIdentifier> regVar = _variableService.GetActiveVariableIdentifiers().ToList();
                 if (regVar.Count > 0)
                 {
@@ -132,7 +138,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
                             toUnregister.Add(regVar[i]);
                         }
                         i++;
-                    } while (i < aList.Count() && i < regVar.Count);
+                    } while (i < regVar.Count);
                     // Every requested variable is marked NotUpdated. The cast requires that the
                     // service returns the concrete Variable type.
                     foreach (IVariableIdentifier id in aList)
