@@ -80,7 +80,7 @@ namespace Welvalia.MCom.Security.NETFramework
               // Store certificates are matched to the card container by comparing the public key
               // XML; only those with an associated private key are kept.
               returnCertList.AddRange(certStore.Certificates.Cast<X509Certificate2>()
-                               .Where(cert => cert.PublicKey.Key.ToXmlString(false) == pubKeyXml && cert.HasPrivateKey));
+                               .Where(cert => cert.PublicKey.Oid.Value == "1.2.840.113549.1.1.1" && cert.PublicKey.Key.ToXmlString(false) == pubKeyXml && cert.HasPrivateKey));
             }
             catch (Exception e)
             {
@@ -228,7 +228,8 @@ namespace Welvalia.MCom.Security.NETFramework
           Logger.GetInstance().Info(this, "CryptGetProvParam succeeded");
 
           // second query until we got all container
-          for (StringBuilder pContainer = new StringBuilder((int)pcbData + 1); NativeMethods.CryptGetProvParam(hProv, NativeMethods.PpEnumcontainers, pContainer, ref pcbData, flags); flags = NativeMethods.CryptNext)
+          uint maxLen = pcbData;
+          for (StringBuilder pContainer = new StringBuilder((int)pcbData + 1); NativeMethods.CryptGetProvParam(hProv, NativeMethods.PpEnumcontainers, pContainer, ref pcbData, flags); flags = NativeMethods.CryptNext, pcbData = maxLen)
           {
             containers.Add(pContainer.ToString());
             Logger.GetInstance().Info(this, "CryptGetProvParam get serial number=" + pContainer);
