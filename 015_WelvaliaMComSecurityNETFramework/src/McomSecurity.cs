@@ -587,9 +587,9 @@ namespace Welvalia.MCom.Security.NETFramework
         // bytes.
         stream.Read(rawData, 0, rawData.Length);
 
-        // MachineKeySet with PersistKeySet keeps the imported private key in the machine key store
-        // beyond this process.
-        X509Certificate2 x509Certificate2 = new X509Certificate2(rawData, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable| X509KeyStorageFlags.PersistKeySet);
+        // UserKeySet without PersistKeySet keeps the imported private key in the user key store
+        // only for the lifetime of the certificate object.
+        X509Certificate2 x509Certificate2 = new X509Certificate2(rawData, password, X509KeyStorageFlags.UserKeySet);
         _certificate = x509Certificate2;
         Logger.GetInstance().Info(this, "User certificate from file:"+x509Certificate2.Issuer);
         return x509Certificate2;
