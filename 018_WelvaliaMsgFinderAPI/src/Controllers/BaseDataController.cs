@@ -44,10 +44,10 @@ namespace Welvalia.MsgFinder.API.Controllers
             {
                 return this.BadRequest("No language provided.");
             }
-            // Cached per language, e.g. the BaseData key plus "_German". The first caller's user
-            // preferences shape the cached entry, which is then reused for everyone until it
+            // Cached per user and language, e.g. the BaseData key plus the user name and "_German".
+            // Each user's preferences shape their own cached entry, which is reused until it
             // expires.
-            var result = await this.Cache.GetOrCreateAsync(CacheKeys.BaseData + "_" + language, entry =>
+            var result = await this.Cache.GetOrCreateAsync(CacheKeys.BaseData + "_" + UserContextService.UserName + "_" + language, entry =>
             {
                 entry.AbsoluteExpirationRelativeToNow = CacheExpirationTimes.ExpiresRarely;
                 return this.BaseDataProvider.ComposeBaseData(UserContextService.UserName, language);
