@@ -91,6 +91,7 @@ namespace Welvalia.MsgFinder.API.Controllers
             var baseDataSet = Context.ExportTemplates
                 .Include(_ => _.ExportTemplateFilters)
                 .Include(_ => _.ExportTemplateLanguages)
+                .Include(_ => _.ExportTemplateTipTypes)
                 .Include(_ => _.Users);
 
             if (!string.IsNullOrEmpty(nameFilter))
@@ -143,8 +144,8 @@ namespace Welvalia.MsgFinder.API.Controllers
                 templateDto.ExportLanguages
                     = exportTemplate.ExportTemplateLanguages.Select(a => a.LanguageId).ToArray();
 
-                // ExportTemplateTipTypes is not in Query's Include list, so the query for the list
-                // relies on it being loaded some other way.
+                // ExportTemplateTipTypes is in Query's Include list, so the query for the list
+                // loads it with the templates.
                 templateDto.IncludedTipTypes
                     = exportTemplate.ExportTemplateTipTypes.Select(a => a.TipTypeId).ToArray();
             }
