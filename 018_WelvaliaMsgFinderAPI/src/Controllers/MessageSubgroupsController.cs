@@ -63,9 +63,8 @@ namespace Welvalia.MsgFinder.API.Controllers
 
             await Context.SaveChangesAsync(CancellationToken.None);
 
-            // Looks the saved subgroup up by name alone, across all groups, so two subgroups with
-            // the same name in different groups can return the wrong one.
-            TMessageSubgroup dtoWithoutId = Context.MessageSubgroups.FirstOrDefault(_ => _.Name == subgroupDto.Name);
+            // Looks the saved subgroup up by the id assigned when it was saved.
+            TMessageSubgroup dtoWithoutId = Context.MessageSubgroups.FirstOrDefault(_ => _.Id == subgroup.Id);
 
             return Ok(Mapper.Map<SubgroupDto>(dtoWithoutId));
         }
@@ -86,10 +85,9 @@ namespace Welvalia.MsgFinder.API.Controllers
                     return BadRequest("Master subgroup code must be in the range 0x0 to 0xF.");
                 }
 
-                // Checks uniqueness in the group the subgroup belongs to now, not in
-                // subgroupDto.MessageGroupId, even though the mapping below may move it to another
-                // group.
-                if (IsMasterSubgroupCodeAlreadyUsed(subgroupDto.MasterSubGroupCode, dbSubgroup.MessageGroupId, existingSubgroupId: id))
+                // Checks uniqueness in subgroupDto.MessageGroupId, the group the mapping below
+                // assigns the subgroup to.
+                if (IsMasterSubgroupCodeAlreadyUsed(subgroupDto.MasterSubGroupCode, subgroupDto.MessageGroupId, existingSubgroupId: id))
                 {
                     return Conflict($"Master subgroup code {subgroupDto.MasterSubGroupCode.Value:X} is already in use");
                 }
