@@ -46,9 +46,8 @@ namespace Welvalia.MsgFinder.API.Controllers
         [ProducesResponseType(statusCode: 409)]
         public async Task<IActionResult> GetByGroupSubgroupAndCode(string groupName, string subgroupName, string code)
         {
-            // Returning null from an IActionResult action yields an empty response rather than 404
-            // when any of the three parts is blank.
-            if (string.IsNullOrWhiteSpace(groupName) || string.IsNullOrWhiteSpace(subgroupName) || string.IsNullOrWhiteSpace(code)) return null;
+            // A blank group, subgroup or code cannot name a message type, so it is reported as 404.
+            if (string.IsNullOrWhiteSpace(groupName) || string.IsNullOrWhiteSpace(subgroupName) || string.IsNullOrWhiteSpace(code)) return NotFound();
 
             var query = Context.MessageTypes
                 .Include(_ => _.MessageSubgroup)
