@@ -76,6 +76,15 @@ namespace MsgFinder.Tests
             Assert.Equal(new[] { tipId, serviceTipId }, await Fuzzy(""));
             Assert.Equal(new[] { tipId }, await Fuzzy("&tipType=Hint"));
             Assert.Equal(new[] { serviceTipId }, await Fuzzy("&tipType=Service"));
+
+            // A tip whose first link names no LIUID or component is stored all the same.
+            var unlinkedTipId = (await admin.Post("api/tips", new
+            {
+                tipTypeId = 1,
+                firstTipText = new { languageId = 1, text = "Check the filter seal" },
+                firstMessageTypeTip = new { messageTypeId, priority = 5, liuidIds = new int?[0], componentIds = new int?[0] }
+            })).GetProperty("id").GetInt32();
+            Assert.Equal(unlinkedTipId, (await admin.Get($"api/tips/{unlinkedTipId}")).GetProperty("id").GetInt32());
         }
 
         [Fact]

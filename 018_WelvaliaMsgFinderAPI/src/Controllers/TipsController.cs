@@ -99,11 +99,9 @@ namespace Welvalia.MsgFinder.API.Controllers
                 }
 
                 tip.MessageTypeTips.Add(firstMessageTypeTip);
-                // Adding the same tip on every pass is harmless, since the context tracks a single
-                // instance. With no links, however, the tip is never added and nothing is
-                // persisted.
-                Context.Tips.Add(tip);
             }
+            // Added once after the loop, so a tip with no links is stored as well.
+            Context.Tips.Add(tip);
 
             // The tip, its first text and all links are saved in one call, so they are stored
             // together or not at all.
