@@ -51,7 +51,7 @@ namespace Welvalia.MsgFinder.API.Services.Export.Exporters
                 var messageTypes = exportDataSet.MessageTypes.Where(type => type.MessageTexts?.Any(text => text.LanguageId == exportLanguage.Id) == true).ToList();
                 // A tip is kept if it has text in either the export language or the substitution
                 // language. This matches the fallback done later in WriteTips.
-                var tips = exportDataSet.Tips.Where(tip => tip.TipTexts?.Any(text => text.LanguageId == exportLanguage.Id || (exportParameters.SubstitutionLanguage != null && text.LanguageId == exportParameters.SubstitutionLanguage.Id)) == true).ToList();
+                var tips = exportDataSet.Tips.Where(tip => tip.TipTexts?.Any(text => text.LanguageId == exportLanguage.Id || (exportParameters.UseSubstitutionLanguage && exportParameters.SubstitutionLanguage != null && text.LanguageId == exportParameters.SubstitutionLanguage.Id)) == true).ToList();
                 var messageTypeIds = new HashSet<int>(messageTypes.Select(a => a.Id));
                 var tipIds = new HashSet<int>(tips.Select(a => a.Id));
                 // A link is kept only when both its message type and its tip are written for this
@@ -71,7 +71,7 @@ namespace Welvalia.MsgFinder.API.Services.Export.Exporters
                 // them.
                 await WriteGroupedMessages(exportParameters, exportDataSet.MessageTypes, exportLanguage, destinationFile, exportLog);
 
-                await WriteTipsByTypes(referencedTips, exportLanguage, exportParameters.SubstitutionLanguage, destinationFile, exportLog);
+                await WriteTipsByTypes(referencedTips, exportLanguage, exportParameters.UseSubstitutionLanguage ? exportParameters.SubstitutionLanguage : null, destinationFile, exportLog);
 
                 await WriteMessageTypeTips(messageTypeTips, destinationFile);
 
