@@ -29,6 +29,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Tips
         public ParsedTipImport Parse(ImportParameters importParameters, IImportLog log)
         {
             _import = new ParsedTipImport();
+            _inTipLinkSection = false;
             using (var reader = new StringReader(importParameters.Content))
             {
                 string line;
