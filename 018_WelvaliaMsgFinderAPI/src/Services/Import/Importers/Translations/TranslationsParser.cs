@@ -36,9 +36,13 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                     throw new ImportException("Invalid root element in translation file.");
                 }
 
-                // If the root has no file element this is null, and ParseAttribute then throws
-                // NullReferenceException rather than ImportException.
+                // If the root has no file element this is null, and it is rejected before any
+                // attribute is read.
                 XElement fileElement = xDoc.Root.Element(TranslationXmlNames.File);
+                if (fileElement == null)
+                {
+                    throw new ImportException($"Missing tag: <{TranslationXmlNames.File}> at line {GetErrorLine(xDoc.Root)}.");
+                }
                 ParsedTranslationsImport import = new ParsedTranslationsImport
                 {
                     SourceLanguage = ParseAttribute<string>(fileElement, TranslationXmlNames.SourceLanguageAttribute),
@@ -56,6 +60,10 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                 return import;
             }
             catch (XmlException e)
+            {
+                throw new ImportException("Invalid input file: " + e.Message);
+            }
+            catch (FormatException e)
             {
                 throw new ImportException("Invalid input file: " + e.Message);
             }
@@ -128,6 +136,10 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                 }
 
                 XElement messageType = tip.Element(TranslationXmlNames.MessageType);
+                if (messageType == null)
+                {
+                    throw new ImportException($"Missing tag: <{TranslationXmlNames.MessageType}> at line {GetErrorLine(tip)}.");
+                }
                 // Both texts default to "" when no trans-unit of that type exists. Empty
                 // deactivation texts become null, while empty activation texts stay "".
                 var transUnits = ParseMessageTranslationTexts(tip);
@@ -162,6 +174,10 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
 
                 int tipId = ParseAttribute<int>(tip, TranslationXmlNames.IdAttribute);
                 XElement tipElement = tip.Element(TranslationXmlNames.Tip);
+                if (tipElement == null)
+                {
+                    throw new ImportException($"Missing tag: <{TranslationXmlNames.Tip}> at line {GetErrorLine(tip)}.");
+                }
                 string tipType = ParseElementValue<string>(tipElement, TranslationXmlNames.TipType);
                 string sourceText = ParseElementValue<string>(tip, TranslationXmlNames.SourceText);
                 // Both source and target text are required; an empty target element is accepted as
@@ -244,7 +260,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
 
         /// <summary>
         /// Conversion uses the current culture, and a value that does not convert throws
-        /// FormatException, which is not wrapped in ImportException.
+        /// FormatException, which Parse wraps in ImportException.
         /// </summary>
         private TType ParseAttribute<TType>(XElement element, XName attributeName) where TType : IConvertible
         {
