@@ -25,7 +25,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             // The same text is used twice: as FREETEXT input for fuzzy matching, and wrapped in
             // double quotes as a CONTAINS phrase that ranks exact phrase hits first.
             var fuzzyParameter = AddParameter(parameters, searchConditions.SearchText);
-            var containsParameter = AddParameter(parameters, $"\"{searchConditions.SearchText}\"");
+            var containsParameter = AddParameter(parameters, $"\"{searchConditions.SearchText.Replace("\"", "\"\"")}\"");
             var languageFilter = BuildLanguageFilter(parameters, searchConditions.Language);
             var tipTypeFilter = BuildTipTypeFilter(parameters, searchConditions.TipType);
             var offsetValue = offset ?? 0;
@@ -86,7 +86,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             }
 
             var newParameterName = "p" + (parameters.Count + 1);
-            var newParameter = new SqlParameter(newParameterName, SqlDbType.VarChar) { Value = value };
+            var newParameter = new SqlParameter(newParameterName, SqlDbType.NVarChar) { Value = value };
             parameters.Add(newParameter);
 
             return "@" + newParameter.ParameterName;
