@@ -193,7 +193,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             }
 
             var newParameterName = "p" + (parameters.Count + 1);
-            var newParameter = new SqlParameter(newParameterName, SqlDbType.VarChar) { Value = value };
+            var newParameter = new SqlParameter(newParameterName, SqlDbType.NVarChar) { Value = value };
             parameters.Add(newParameter);
 
             return "@" + newParameter.ParameterName;
