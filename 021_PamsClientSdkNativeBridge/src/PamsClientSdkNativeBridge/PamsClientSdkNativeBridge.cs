@@ -278,7 +278,7 @@ namespace PamsClientSdkNativeBridge
                     // Field order is subject, CN, serial, issuer, reader, hash, valid-from,
                     // valid-to. SetCurrentIdentity depends on the serial at 2 and the hash at 5.
                     certInfo.Add(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}",
-                        cert.SubjectName,
+                        cert.Subject,
                         cn,
                         cert.SerialNumber,
                         cert.Issuer,
