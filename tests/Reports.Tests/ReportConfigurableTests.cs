@@ -61,6 +61,16 @@ namespace Reports.Tests
         }
 
         [Fact]
+        public void ExportAppliesTheCollectedParameters()
+        {
+            Assert.True(Report.SetTemplate(Path.Combine(_folder, "t.repx")));
+            Assert.True(Report.SetSettingValue("Title", "Parts"));
+            var csv = Path.Combine(_folder, "p.csv");
+            Assert.True(Report.PrintToFile(csv, "CSV", false));
+            Assert.Equal("Title: Parts", File.ReadLines(csv).First());
+        }
+
+        [Fact]
         public void AlignmentFlagsMapToTextAlignment()
         {
             LoadTemplateWithTable(headerAlignment: 8192, columnAlignment: 64);

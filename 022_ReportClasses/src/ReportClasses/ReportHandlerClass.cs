@@ -37,11 +37,12 @@ namespace ReportClasses
             Report.Print(PrinterName);
         }
         /// <summary>
-        /// Unlike the other entry points this does not call Initialize, so only values already set
-        /// on the report are exported.
+        /// Like the other entry points this calls Initialize, so the collected values are exported.
         /// </summary>
         internal void PrintToFile(XtraReport Report, String FileName, String Format, Boolean ShowPrintDialog, ArrayList ParameterList)
         {
+            this.Initialize(Report, ParameterList);
+
             if (ShowPrintDialog == true)
             {
                 //so no input boxes
