@@ -72,8 +72,8 @@ namespace Reporter
         }
         bool InterfaceDefinition.IReportConfigurable.SetTemplate(string FileName)
         {
-            // Returns true whenever the file exists, even when LoadLayout fails. In that case
-            // Report stays a blank report.
+            // Returns true when the file exists and its layout loads. When LoadLayout fails,
+            // Report is cleared and false is returned.
             if (System.IO.File.Exists(FileName) == true)
             {
                 this.Report = null;
@@ -88,6 +88,8 @@ namespace Reporter
                 catch (Exception ex)
                 {
                     Console.WriteLine("{0} Exception caught.", ex);
+                    this.Report = null;
+                    return false;
                 }
                 return true;
             }
@@ -462,13 +464,15 @@ namespace Reporter
                         {
                             // FindControl searches nested controls by name; an unknown band
                             // returns null, and the resulting exception is caught below. The image
-                            // still stays in ReportImageList and true is returned.
+                            // is then removed from ReportImageList and false is returned.
                             this.Report.FindControl(Band, true).Controls.Add(ReportImage.XrPictureBox);
                         }
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine("{0} Exception caught.", ex);
+                        this.ReportImageList.Remove(ImageName);
+                        return false;
                     }
                     return true;
                 }
