@@ -130,7 +130,7 @@ namespace UpdateOptionPrireren.BusinessLayer
             catch (Exception ex)
             {
                 UpdatePrireren.Log(Logging.__("_errorConnectionClosed") + "\n" + ex.Message, true, true);
-                throw;
+                _stopInputThread = true;
             }
         }
 
@@ -253,6 +253,7 @@ namespace UpdateOptionPrireren.BusinessLayer
             if (available)
             {
                 available = false;
+                var snapshotCreated = false;
 
                 // if prireren-snapshot is available execute it on target, after completion
                 // move the target file (/var/log/prireren-snapshot*.tgz) to /var/log/prireren-snapshot_res
@@ -267,17 +268,19 @@ namespace UpdateOptionPrireren.BusinessLayer
                                                           "ls /var/log/prireren-snapshot_r*",
                                                           "/var/log/prireren-snapshot_res",
                                                           Convert.ToInt16(40u));
+                    snapshotCreated = true;
                 }
                 catch (Exception ex)
                 {
-                    // A failed or timed-out snapshot is only logged; the download below still
-                    // tries and may fetch an old _res file left from an earlier run.
+                    // A failed or timed-out snapshot is logged and the download below is
+                    // skipped, so an old _res file left from an earlier run is not fetched.
                     UpdatePrireren.Log(ex.Message, false, true);
                 }
 
                 // after completion of prireren-snapshot, the generated file should be available under /var/log/prireren-snapshot_res
 
                 // download the file and store it on the local computer
+                if (snapshotCreated)
                 try
                 {
                     var exists = Directory.Exists(snpDir);
