@@ -59,6 +59,10 @@ namespace UpdateOptionPrireren.BusinessLayer
                 Console.WriteLine(Logging.__("_infoUpdateComplete"));
                 _prirerenConnection.RebootTarget(600, true, recoveryMode);
             }
+            else
+            {
+                throw new Exception(Logging.__("_errorFileTransferErroneous") + " " + _fipackageName.Name);
+            }
          
         }
 
