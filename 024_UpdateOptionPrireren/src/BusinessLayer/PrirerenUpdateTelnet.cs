@@ -261,6 +261,8 @@ namespace UpdateOptionPrireren.BusinessLayer
                         }
                         else if (resp == null)
                             throw new Exception(Logging.__("_errorTelnetGettingAppStatus"));
+                        else
+                            chkcount--;
                     }
                     
                     if (!bOK)
