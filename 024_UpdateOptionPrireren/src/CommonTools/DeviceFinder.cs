@@ -97,6 +97,8 @@ namespace UpdateOptionPrireren.CommonTools
             {
                 LivePacketDevice device = used_devices[i];
 
+                Task.Run(() =>
+                {
                 int tries = 0;
                 while (tries < MaxAdapterOpenTries)
                 {
@@ -119,7 +121,7 @@ namespace UpdateOptionPrireren.CommonTools
                                 communicator.SetFilter(filter);
                             }
 
-                            PacketCommunicators.Add(communicator);
+                            lock (PacketCommunicators) PacketCommunicators.Add(communicator);
                             Logger.Info("Listening on " + device.Description + "...");
                             // Retrieve the packets
                             communicator.ReceivePackets(0, PacketHandler);
@@ -133,6 +135,7 @@ namespace UpdateOptionPrireren.CommonTools
                     }
                     tries++;
                 }
+                });
             }
         }
 
@@ -206,7 +209,8 @@ namespace UpdateOptionPrireren.CommonTools
             var idx_end = datagram.IndexOf(":9000/prireren/", StringComparison.Ordinal);
             if ((idx_end < 0) || (idx_end < (idx_start + LocationKeyLength))) return null;
 
-            var url = new Uri(datagram.Substring(idx_start + LocationKeyLength, idx_end - (idx_start + LocationKeyLength)));
+            Uri url;
+            if (!Uri.TryCreate(datagram.Substring(idx_start + LocationKeyLength, idx_end - (idx_start + LocationKeyLength)), UriKind.Absolute, out url)) return null;
             return url.Host;
         }
         public byte[] StringToByteArray(string hex)
@@ -223,13 +227,16 @@ namespace UpdateOptionPrireren.CommonTools
                 cts.Cancel(true);
             }
 
-            foreach (PacketCommunicator pc in PacketCommunicators)
+            lock (PacketCommunicators)
             {
-                pc.Break();
+                foreach (PacketCommunicator pc in PacketCommunicators)
+                {
+                    pc.Break();
+                }
+                PacketCommunicators.Clear();
             }
             
             CancellationTokenSources.Clear();
-            PacketCommunicators.Clear();
         }
 
         private void RestartReceive()
