@@ -218,6 +218,7 @@ namespace UpdateOptionPrireren.CommonTools
 
             foreach (TextWriter w in logTo)
             {
+                if (w == Console.Out) continue;
                 try
                 {
                     w.Close();
