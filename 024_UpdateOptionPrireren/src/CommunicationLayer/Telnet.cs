@@ -228,6 +228,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
                 DateTime targetTime = DateTime.Now.AddSeconds(timeoutSeconds);
                 UpdatePrireren.Log("...", false, false);
+                result = String.Empty;
                 while (result != null && result.Equals(string.Empty))
                 {
                     if (term.VirtualScreen != null)
@@ -338,6 +339,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
                 DateTime targetTime = DateTime.Now.AddSeconds(timeoutSeconds);
                 UpdatePrireren.Log(Logging.__("_infoTelnetWaitingForResponse") + expectedResponse, false, true);
+                response = String.Empty;
                 while (response != null && !(responseReceived = response.TrimEnd(" ".ToCharArray()).Equals(expectedResponse)))
                 {
                     if (term.VirtualScreen != null)
