@@ -173,7 +173,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             // Names run p1, p2, ... in order of first use. Because existing parameters are reused,
             // the count equals the next free number.
             var parameterName = "p" + (parameters.Count + 1);
-            var sqlParameter = new SqlParameter(parameterName, SqlDbType.VarChar)
+            var sqlParameter = new SqlParameter(parameterName, SqlDbType.NVarChar)
             {
                 Value = value
             };
