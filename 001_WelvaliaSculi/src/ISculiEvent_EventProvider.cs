@@ -21,12 +21,12 @@ namespace Welvalia.Sculi
       /// </summary>
       private void Init()
       {
-         ComTypes.IConnectionPoint t = null;
-         Guid g1 = new Guid(new Byte[]{0x38, 0xca, 0x10, 0x2e, 0xbe, 0x90, 0x9b, 0x44, 0xa2, 0x08, 0x5b, 0xab, 0xdb, 0xb5, 0x53, 0x65});
+         ComTypes.IConnectionPoint connectionPoint = null;
+         Guid eventInterfaceGuid = new Guid(new Byte[]{0x38, 0xca, 0x10, 0x2e, 0xbe, 0x90, 0x9b, 0x44, 0xa2, 0x08, 0x5b, 0xab, 0xdb, 0xb5, 0x53, 0x65});
          // The connection point comes from the container by the event interface GUID built just
          // above.
-         m_ConnectionPointContainer.FindConnectionPoint(ref g1, out t);
-         m_ConnectionPoint = (ComTypes.IConnectionPoint)t;
+         m_ConnectionPointContainer.FindConnectionPoint(ref eventInterfaceGuid, out connectionPoint);
+         m_ConnectionPoint = connectionPoint;
          m_aEventSinkHelpers = new ArrayList();
       }
 

@@ -105,8 +105,7 @@ namespace ComputeCodeExtension
         public object GetSettingValue(object id)
         {
             DpfCodeGenerator codeGenerator = new DpfCodeGenerator();
-            string result = codeGenerator.ComputeCodeForDpfFilter(id as string);
-            return result;
+            return codeGenerator.ComputeCodeForDpfFilter(id as string);
         }
 
         /// <summary>

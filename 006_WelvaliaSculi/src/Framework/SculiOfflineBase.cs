@@ -28,13 +28,13 @@ namespace Welvalia.Sculi.Framework
 
 		public Boolean Load(object oStream)
 		{
-			System.Runtime.InteropServices.ComTypes.IStream _stream = (System.Runtime.InteropServices.ComTypes.IStream)oStream;
+			System.Runtime.InteropServices.ComTypes.IStream comStream = (System.Runtime.InteropServices.ComTypes.IStream)oStream;
 			this.Stream = new MemoryStream();
 			do
 			{
 				// Reads up to five bytes at a time; a short read ends the loop, including a
 				// zero-byte read at the end.
-				_stream.Read(_byteArray, _byteMaxRead, _pByteRead);
+				comStream.Read(_byteArray, _byteMaxRead, _pByteRead);
 				_bytesReturned = Marshal.ReadInt32(_pByteRead);
 				this.Stream.Write(_byteArray, 0, _bytesReturned);
 			} while (_byteMaxRead == _bytesReturned);
@@ -47,18 +47,17 @@ namespace Welvalia.Sculi.Framework
 		{
 			get
 			{
-				string et = _pluginFactory.GetFileExtensions();
+				string extensions = _pluginFactory.GetFileExtensions();
 				// With extensions "abc;def" this gives "desc (*.abc)|*.abc|desc (*.def)|*.def|All
 				// files (*.*)|*.*".
-				string[] exts = et.Split(new char[] { ';' });
-				StringBuilder f = new StringBuilder(4 * exts.Length);
+				string[] exts = extensions.Split(new char[] { ';' });
+				StringBuilder filterBuilder = new StringBuilder(4 * exts.Length);
 				foreach (string ext in exts)
 				{
-					f.AppendFormat("{0} (*.{1})|*.{1}|", _pluginFactory.GetFileDescription(ext), ext);
+					filterBuilder.AppendFormat("{0} (*.{1})|*.{1}|", _pluginFactory.GetFileDescription(ext), ext);
 				}
-				f.Append("All files (*.*)|*.*");
-				string filter = f.ToString();
-				return filter;
+				filterBuilder.Append("All files (*.*)|*.*");
+				return filterBuilder.ToString();
 			}
 		}
 

@@ -114,10 +114,10 @@ namespace Welvalia.Sculi.Framework
             plugin.Name = this._factory.Name;
             plugin.Description = this._factory.Description;
             plugin.Icon = this._factory.Icon;
-			ISculiVersionable tmp = (ISculiVersionable)this._factory;
-            plugin.Version = tmp.Version;
-            plugin.Copyright = tmp.Copyright;
-            plugin.ReleaseDate = tmp.ReleaseDate;
+			ISculiVersionable factoryVersionable = (ISculiVersionable)this._factory;
+            plugin.Version = factoryVersionable.Version;
+            plugin.Copyright = factoryVersionable.Copyright;
+            plugin.ReleaseDate = factoryVersionable.ReleaseDate;
             return plugin;
         }
         public string GetFileDescription(string Extension)
