@@ -10,8 +10,7 @@ namespace Cross.Extensions
         {
             // Throws if the value has no declared field of its own, such as combined flags or an
             // undefined number.
-            var attr = enumValue.GetType().GetTypeInfo().GetDeclaredField(enumValue.ToString()).GetCustomAttribute<T>();
-            return attr;
+            return enumValue.GetType().GetTypeInfo().GetDeclaredField(enumValue.ToString()).GetCustomAttribute<T>();
         }
 
         public static string GetDescription(this Enum enumValue)

@@ -80,15 +80,15 @@ namespace Cross.Master5
 
             var versionId = liuidParts.First();
 
-            var liuidParsed = liuidParts.Length;
+            var partCount = liuidParts.Length;
 
             // Eleven parts for "PME1.ID" and thirteen for "PME1.ID2"; any other count with these
             // prefixes falls through to the short layouts.
-            if(versionId.Equals("PME1.ID") && liuidParsed == 11)
+            if(versionId.Equals("PME1.ID") && partCount == 11)
             {
                 ParseV1(liuidParts);
             }
-            else if(versionId.Equals("PME1.ID2") && liuidParsed == 13)
+            else if(versionId.Equals("PME1.ID2") && partCount == 13)
             {
                 ParseV2(liuidParts);
             }

@@ -17,28 +17,28 @@ namespace Cross.Master5
 
         public override int GetHashCode(string obj)
         {
-            var prime = 0;
+            var hash = 0;
 
             if(obj == null)
             {
                 return 0;
             }
 
-            var count = obj.Length;
+            var length = obj.Length;
 
-            if(count <= 0)
+            if(length <= 0)
             {
-                return prime;
+                return hash;
             }
 
             var first = obj[0];
-            var last = obj[count - 1];
+            var last = obj[length - 1];
             // The hash uses only the first and last characters and the length, e.g. "ab" gives 89
             // * (97 + 2) + 98 + 2 = 8911.
-            var first2 = first + count;
+            var firstPlusLength = first + length;
 
-            prime = Multiplier * first2 + last + count;
-            return prime;
+            hash = Multiplier * firstPlusLength + last + length;
+            return hash;
         }
     }
 }

@@ -53,18 +53,18 @@ namespace DbPersistentStorage.Win.Services
             // handled the same as null.
             var connection = (SQLiteAsyncConnection)_repositoryBase.GetConnetion();
 
-            List<BlackboxSyncEntity> db;
+            List<BlackboxSyncEntity> entities;
             if (String.IsNullOrEmpty( masterId ))
             {
-                db = await connection.Table<BlackboxSyncEntity>().Where( s => s.IsSyncWithCloud == false ).ToListAsync();
+                entities = await connection.Table<BlackboxSyncEntity>().Where( s => s.IsSyncWithCloud == false ).ToListAsync();
             }
             else
             {
-                db = await connection.Table<BlackboxSyncEntity>().Where( s => s.MasterId == masterId && s.IsSyncWithCloud == false ).ToListAsync();
+                entities = await connection.Table<BlackboxSyncEntity>().Where( s => s.MasterId == masterId && s.IsSyncWithCloud == false ).ToListAsync();
             }
 
             var guids = new HashSet<ProzessDataItem>();
-            foreach ( var entry in db )
+            foreach ( var entry in entities )
             {
                 // Start and stop times are written as text in the invariant culture, so the format
                 // does not depend on the machine's regional settings.
@@ -112,10 +112,10 @@ namespace DbPersistentStorage.Win.Services
         {
             var connection = (SQLiteAsyncConnection)_repositoryBase.GetConnetion();
 
-            var db = await connection.Table<BlackboxSyncEntity>().Where( s => s.MasterId == masterId ).ToListAsync();
+            var entities = await connection.Table<BlackboxSyncEntity>().Where( s => s.MasterId == masterId ).ToListAsync();
 
             var guids = new HashSet<ProzessDataItem>();
-            foreach ( var entry in db )
+            foreach ( var entry in entities )
             {
                 var item = new ProzessDataItem
                 {

@@ -54,14 +54,14 @@ namespace DbPersistentStorage.Win.Services
       var parsedTime = DateTime.ParseExact(tuple.Item2, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
       // The parsed time has whole seconds, so only rows whose stored time equals it exactly will
       // match.
-      var configModel = await queryResult.Where(o => o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime)
+      var entity = await queryResult.Where(o => o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime)
                                          .FirstOrDefaultAsync();
 
       // When nothing matches, the call does nothing.
-      if (configModel != null)
+      if (entity != null)
       {
-        configModel.IsSyncWithCloud = true;
-        await db.UpdateAsync(configModel);
+        entity.IsSyncWithCloud = true;
+        await db.UpdateAsync(entity);
       }
     }
 
@@ -91,10 +91,10 @@ namespace DbPersistentStorage.Win.Services
       var db = (SQLiteAsyncConnection) _repositoryBase.GetConnetion();
       var queryResult = db.Table<MddbSyncEntity>();
       var parsedTime = DateTime.ParseExact(tuple.Item2, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
-      var configModel = await queryResult.Where(o=>o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime).FirstOrDefaultAsync();
-      if (configModel != null)
+      var entity = await queryResult.Where(o=>o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime).FirstOrDefaultAsync();
+      if (entity != null)
       {
-        await db.DeleteAsync(configModel);
+        await db.DeleteAsync(entity);
       }
     }
 
@@ -106,17 +106,17 @@ namespace DbPersistentStorage.Win.Services
       var db = (SQLiteAsyncConnection) _repositoryBase.GetConnetion();
       var queryResult = db.Table<MddbSyncEntity>();
       var parsedTime = DateTime.ParseExact(tuple.Item2, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
-      var configModel = await queryResult.Where(o=>o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime).FirstOrDefaultAsync();
-      if (configModel != null)
+      var entity = await queryResult.Where(o=>o.MasterId == tuple.Item1 && o.DownloadTime == parsedTime).FirstOrDefaultAsync();
+      if (entity != null)
       {
         return new MddbModel
                {
-                 MasterId = configModel.MasterId,
-                 FileName = configModel.FileName,
-                 IsSyncWithCloud = configModel.IsSyncWithCloud,
-                 Liuid = configModel.Liuid,
-                 Size = configModel.PacketSize,
-                 Time = configModel.DownloadTime
+                 MasterId = entity.MasterId,
+                 FileName = entity.FileName,
+                 IsSyncWithCloud = entity.IsSyncWithCloud,
+                 Liuid = entity.Liuid,
+                 Size = entity.PacketSize,
+                 Time = entity.DownloadTime
                };
       }
 
