@@ -82,7 +82,7 @@ namespace Welvalia.MsgFinder.API.Controllers
         #region Templates
 
         [HttpGet("templates")]
-        [ProducesResponseType(typeof(SearchResultSet<ExportTemplateDto>), (int) StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(SearchResultSet<ExportTemplateDto>), StatusCodes.Status200OK)]
         public async Task<ActionResult> Query([FromQuery] int offset = 0
             , [FromQuery] int limit = 1000
             , [FromQuery] string nameFilter = null
@@ -172,7 +172,7 @@ namespace Welvalia.MsgFinder.API.Controllers
         [HttpPost("templates")]
         [Authorize(Policy = "ModifyExportTemplates")]
         [ValidateModelState]
-        [ProducesResponseType(typeof(ExportTemplateDto), (int) StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(ExportTemplateDto), StatusCodes.Status200OK)]
         public async Task<ActionResult> CreateTemplate([FromBody] ExportTemplateDto exportTemplateDto)
         {
             if (string.IsNullOrEmpty(exportTemplateDto.Name))
@@ -353,7 +353,7 @@ namespace Welvalia.MsgFinder.API.Controllers
         #region Exports
 
         [HttpPost("templates/{id}/performexport")]
-        [ProducesResponseType(typeof(string), (int)StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(string), StatusCodes.Status200OK)]
         public async Task<ActionResult> PerformExport(int id, [FromBody] ExportParametersDto exportParameters)
         {
             try
@@ -373,7 +373,7 @@ namespace Welvalia.MsgFinder.API.Controllers
         }
 
         [HttpPost("templates/{id}/performxmlexport")]
-        [ProducesResponseType(typeof(string), (int)StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(string), StatusCodes.Status200OK)]
         public async Task<ActionResult> PerformXmlExport(int id, [FromBody] XmlExportParametersDto xmlExportParameters)
         {
             try
@@ -396,7 +396,7 @@ namespace Welvalia.MsgFinder.API.Controllers
         }
 
         [HttpPost("templates/{id}/performtranslationsexport")]
-        [ProducesResponseType(typeof(string), (int)StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(string), StatusCodes.Status200OK)]
         public async Task<ActionResult> PerformTranslationsExport(int id,
             [FromBody] TranslationsExportParametersDto exportParmetersDto)
         {

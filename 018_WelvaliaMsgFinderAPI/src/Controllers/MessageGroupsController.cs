@@ -67,19 +67,19 @@ namespace Welvalia.MsgFinder.API.Controllers
 
             // Re-reads the saved group by name to build the response, so the result depends on
             // group names being unique; with duplicate names, another group may be returned.
-            TMessageGroup dtoWithoutId = Context.MessageGroups.FirstOrDefault(_ => _.Name == groupDto.Name);
+            TMessageGroup savedGroup = Context.MessageGroups.FirstOrDefault(_ => _.Name == groupDto.Name);
 
-            return Ok(Mapper.Map<GroupDto>(dtoWithoutId));
+            return Ok(Mapper.Map<GroupDto>(savedGroup));
         }
 
         /// <summary>
         /// With existingGroupId given, the group being updated is left out, so keeping its own code
         /// is not a conflict.
         /// </summary>
-        private bool IsMasterGroupCodeAlreadyUsed(byte? masterSubgroupCode, int? existingGroupId = null)
+        private bool IsMasterGroupCodeAlreadyUsed(byte? masterGroupCode, int? existingGroupId = null)
         {
             // Because of the null check above, the code compared here is never null.
-            return Context.MessageGroups.Any(group => group.MasterGroupCode == masterSubgroupCode && (existingGroupId == null || group.Id != existingGroupId));
+            return Context.MessageGroups.Any(group => group.MasterGroupCode == masterGroupCode && (existingGroupId == null || group.Id != existingGroupId));
         }
 
         private static bool IsValidMasterGroupCode(byte? masterGroupCode)

@@ -64,9 +64,9 @@ namespace Welvalia.MsgFinder.API.Controllers
             await Context.SaveChangesAsync(CancellationToken.None);
 
             // Looks the saved subgroup up by the id assigned when it was saved.
-            TMessageSubgroup dtoWithoutId = Context.MessageSubgroups.FirstOrDefault(_ => _.Id == subgroup.Id);
+            TMessageSubgroup savedSubgroup = Context.MessageSubgroups.FirstOrDefault(_ => _.Id == subgroup.Id);
 
-            return Ok(Mapper.Map<SubgroupDto>(dtoWithoutId));
+            return Ok(Mapper.Map<SubgroupDto>(savedSubgroup));
         }
 
         [HttpPut("{id}")]

@@ -143,9 +143,9 @@ namespace Welvalia.MsgFinder.API.Controllers
             var messageTexts = await Context.MessageTexts
                 .Where(messageText => messageText.MessageTypeId == messageTypeId.Value)
                 .ToListAsync();
-            foreach(var id in messageTexts)
+            foreach(var messageText in messageTexts)
             {
-                id.IsQuestionable = false;
+                messageText.IsQuestionable = false;
             }
             await Context.SaveChangesAsync();
 

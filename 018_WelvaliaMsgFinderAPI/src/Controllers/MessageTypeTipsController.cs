@@ -53,16 +53,16 @@ namespace Welvalia.MsgFinder.API.Controllers
                 query = query.Where(_ => _.Tip.TipType.Level == null || _.Tip.TipType.Level <= UserContextService.PermittedTipTypeLevel);
             }
 
-            var unorderedQuery = query.OrderByDescending(_ => _.Priority);
+            var priorityOrderedQuery = query.OrderByDescending(_ => _.Priority);
 
             IOrderedQueryable<TMessageTypeTip> orderedQuery;
             if (messageTypeId.HasValue)
             {
-                orderedQuery = unorderedQuery.ThenBy(_ => _.TipId);
+                orderedQuery = priorityOrderedQuery.ThenBy(_ => _.TipId);
             }
             else
             {
-                orderedQuery = unorderedQuery
+                orderedQuery = priorityOrderedQuery
                     .ThenBy(_ => _.MessageType.MessageSubgroup.MessageGroup.Name)
                     .ThenBy(_ => _.MessageType.MessageSubgroup.Name)
                     .ThenBy(_ => _.MessageType.Code);

@@ -32,10 +32,9 @@ namespace Welvalia.MsgFinder.API.Middlewares
         private static bool IsXsrfTokenValid(HttpContext httpContext)
         {
             // The header must equal the cookie of the same token. Both must be present.
-            var xsrfs = httpContext.Request.Headers.ContainsKey("X-XSRF-TOKEN")
+            return httpContext.Request.Headers.ContainsKey("X-XSRF-TOKEN")
             && httpContext.Request.Cookies.ContainsKey("XSRF-TOKEN")
             && httpContext.Request.Headers["X-XSRF-TOKEN"] == httpContext.Request.Cookies["XSRF-TOKEN"];
-            return xsrfs;
         }
     }
 }

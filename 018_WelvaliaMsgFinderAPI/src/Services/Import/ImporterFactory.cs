@@ -36,8 +36,8 @@ namespace Welvalia.MsgFinder.API.Services.Import
                     var tipsParser = new TipsParser(parserHelper);
                     // The permission is read once when the importer is built and passed in, so the
                     // tips importer never queries the user context itself.
-                    var hasTaxonomyEditPermission = UserContextService.Permissions.Contains(Permission.ImportNewTips);
-                    return new TipsImporter(tipsParser, LiMsgContext, hasTaxonomyEditPermission);
+                    var tipImportPermitted = UserContextService.Permissions.Contains(Permission.ImportNewTips);
+                    return new TipsImporter(tipsParser, LiMsgContext, tipImportPermitted);
                 // Translations go through TranslationImportService, which has its own parameters
                 // and result type; reaching this factory with that type is an error.
                 case ImportType.Translations:

@@ -29,7 +29,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             var languageFilter = BuildLanguageFilter(parameters, searchConditions.Language);
             var tipTypeFilter = BuildTipTypeFilter(parameters, searchConditions.TipType);
             var offsetValue = offset ?? 0;
-            var maxCount = limit ?? 50;
+            var maxCount = limit ?? Common.Constants.Defaults.PageSize;
 
             // FREETEXTTABLE is an inner join, so only fuzzy matches are returned. CONTAINSTABLE is
             // a left join, so ContainsRank is null for rows without a phrase hit. TotalCount is

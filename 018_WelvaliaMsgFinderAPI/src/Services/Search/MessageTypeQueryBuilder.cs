@@ -33,7 +33,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             var whereClause = BuildWhereClause(searchConditions, definiteTextSpecified, specifiedLanguage, parameters);
             var sqlString = $"WITH Results AS (SELECT Id, Code, MessageGroupName AS GroupName, MessageSubgroupName AS SubgroupName, CodeAsHexString, IsServiceRelevant, IsOperationRelevant FROM data.vMessageType {whereClause} ), TotalCount AS (SELECT COUNT(*) AS TotalCount FROM Results) SELECT * FROM Results, TotalCount ORDER BY GroupName, SubgroupName, CodeAsHexString " +
                     $"OFFSET {(offset ?? 0)} ROWS " +
-                    $"FETCH NEXT {(limit ?? 50)} ROWS ONLY";
+                    $"FETCH NEXT {(limit ?? Common.Constants.Defaults.PageSize)} ROWS ONLY";
          
             // The SQL text is passed through string.Format, so any literal brace in the WHERE
             // clause or parameter placeholders would break it or be treated as a format item.

@@ -34,7 +34,7 @@ namespace Welvalia.MsgFinder.API.Services.Search
             var selectString = "WITH Results AS (SELECT tTip.Id, tTip.TipTypeId FROM data.tTip {0} ), " +
                  "TotalCount AS (SELECT COUNT(*) AS TotalCount FROM Results) SELECT * FROM Results, TotalCount ORDER BY Id " +
                  $"OFFSET {offset ?? 0} ROWS " +
-                 $"FETCH NEXT {limit ?? 50} ROWS ONLY";
+                 $"FETCH NEXT {limit ?? Common.Constants.Defaults.PageSize} ROWS ONLY";
             return new SearchQuery
             {
                 SqlString = string.Format(selectString, whereClause),

@@ -209,8 +209,8 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Messages
             messageType.Liuids = messageType.Liuids.Union(parsedMessageType.Liuids.Where(parsedLiuid => !parsedLiuid.Remove).Select(GetLiuid))
                                                    .Except(parsedMessageType.Liuids.Where(parsedLiuid => parsedLiuid.Remove).Select(GetLiuid)).Distinct().ToList();
 
-            messageType.Components = messageType.Components.Union(parsedMessageType.Components.Where(parsedLiuid => !parsedLiuid.Remove).Select(GetComponent))
-                                                .Except(parsedMessageType.Components.Where(parsedLiuid => parsedLiuid.Remove).Select(GetComponent)).Distinct().ToList();
+            messageType.Components = messageType.Components.Union(parsedMessageType.Components.Where(parsedComponent => !parsedComponent.Remove).Select(GetComponent))
+                                                .Except(parsedMessageType.Components.Where(parsedComponent => parsedComponent.Remove).Select(GetComponent)).Distinct().ToList();
         }
 
         private TLiuid GetLiuid(ParsedTaxonomyReference parsedLiuid)

@@ -208,11 +208,11 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                 return;
             }
 
-            var sourceMessageText = tip.GetTipTextForLanguage(sourceLanguage);
+            var sourceTipText = tip.GetTipTextForLanguage(sourceLanguage);
 
             // Same version rule as messages: a newer source tip text in the database is a conflict
             // unless overwriting is allowed.
-            if (sourceMessageText != null && sourceMessageText.RowVersion > parsedTipText.SourceVersion && !importParameters.OverwriteVersionConflicts)
+            if (sourceTipText != null && sourceTipText.RowVersion > parsedTipText.SourceVersion && !importParameters.OverwriteVersionConflicts)
             {
                 if (!importParameters.SkipVersionConflicts)
                 {

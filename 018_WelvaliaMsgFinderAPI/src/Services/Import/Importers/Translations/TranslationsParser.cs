@@ -112,17 +112,17 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
         /// </summary>
         private void ParseMessages(XElement group, ParsedTranslationsImport import, TranslationImportParameters importParameters)
         {
-            IEnumerable<XElement> tips = group.Elements(TranslationXmlNames.Group);
-            foreach (XElement tip in tips)
+            IEnumerable<XElement> messageTypeGroups = group.Elements(TranslationXmlNames.Group);
+            foreach (XElement messageTypeGroup in messageTypeGroups)
             {
-                string unitId = ParseAttribute<string>(tip, TranslationXmlNames.IdAttribute);
+                string unitId = ParseAttribute<string>(messageTypeGroup, TranslationXmlNames.IdAttribute);
                 // The colon-free parts and the digits-only code mean long.Parse can fail only on
                 // overflow. A code too large for long throws OverflowException, which is not
                 // wrapped.
                 var match = Regex.Match(unitId, @"^(?<group>[^:]+):(?<subgroup>[^:]+):(?<code>\d+)$");
                 if (!match.Success)
                 {
-                    throw new ImportException("Invalid value for attribute id: <" + unitId + "> at line " + GetErrorLine(tip) + ".");
+                    throw new ImportException("Invalid value for attribute id: <" + unitId + "> at line " + GetErrorLine(messageTypeGroup) + ".");
                 }
 
                 string messageGroup = match.Groups["group"].Value;
@@ -130,19 +130,19 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
                 long messageCode = long.Parse(match.Groups["code"].Value);
                 // The id is validated before the translate check, so a malformed id fails the
                 // import even on a skipped item.
-                if (!ShouldBeTranslated(tip) && !importParameters.UseAllTranslations)
+                if (!ShouldBeTranslated(messageTypeGroup) && !importParameters.UseAllTranslations)
                 {
                     continue;
                 }
 
-                XElement messageType = tip.Element(TranslationXmlNames.MessageType);
+                XElement messageType = messageTypeGroup.Element(TranslationXmlNames.MessageType);
                 if (messageType == null)
                 {
-                    throw new ImportException($"Missing tag: <{TranslationXmlNames.MessageType}> at line {GetErrorLine(tip)}.");
+                    throw new ImportException($"Missing tag: <{TranslationXmlNames.MessageType}> at line {GetErrorLine(messageTypeGroup)}.");
                 }
                 // Both texts default to "" when no trans-unit of that type exists. Empty
                 // deactivation texts become null, while empty activation texts stay "".
-                var transUnits = ParseMessageTranslationTexts(tip);
+                var transUnits = ParseMessageTranslationTexts(messageTypeGroup);
                 import.ParsedMessageTexts.Add(new ParsedMessageText
                 {
                     MessageGroup = messageGroup,
@@ -159,7 +159,7 @@ namespace Welvalia.MsgFinder.API.Services.Import.Importers.Translations
         }
 
         /// <summary>
-        /// Unlike messages, tips are trans-units directly inside the group, and their id must
+        /// Unlike messages, messageTypeGroups are trans-units directly inside the group, and their id must
         /// convert to int.
         /// </summary>
         private void ParseTips(XElement group, ParsedTranslationsImport import, TranslationImportParameters importParameters)
