@@ -134,14 +134,14 @@ namespace Welvalia.Aspects
 
         private static ParameterInfo GetBaseMethodParameter(ParameterInfo parameterInfo)
         {
-            var parameter = parameterInfo.Member as MethodInfo;
+            var method = parameterInfo.Member as MethodInfo;
 
-            if (parameter == null)
+            if (method == null)
             {
                 return null;
             }
 
-            var baseMethodDefinition = GetBaseMethodDefinition(parameter);
+            var baseMethodDefinition = GetBaseMethodDefinition(method);
 
             // Assumes the matched method has the same parameter order, which follows from matching
             // the type sequence.

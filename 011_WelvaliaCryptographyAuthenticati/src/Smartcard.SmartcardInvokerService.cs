@@ -102,10 +102,10 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
         {
             uint cbData = 256;
             uint dwFlags = PInvoke.CRYPT_FIRST;
-            var readerName = new StringBuilder(256);
+            var containerNameBuffer = new StringBuilder(256);
             var result = new List<string>();
 
-            while (PInvoke.CryptGetProvParam(smartcardContext, PInvoke.PP_ENUMCONTAINERS, readerName, ref cbData, dwFlags))
+            while (PInvoke.CryptGetProvParam(smartcardContext, PInvoke.PP_ENUMCONTAINERS, containerNameBuffer, ref cbData, dwFlags))
             {
                 dwFlags = 0;
                 // Reset on every pass because each call overwrites cbData with the length it
@@ -115,7 +115,7 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
 
                 // The StringBuilder is reused, so the name is copied out before the next call
                 // overwrites it.
-                var container = readerName.ToString();
+                var container = containerNameBuffer.ToString();
                 result.Add(container);
             }
 
@@ -407,7 +407,7 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
                 out smartcardScopeContext);
 
             // tolerate a missing or stopped smart card service
-            if (rc != 0 && (rc & 0xFFFFF) != 29 && (rc & 0xFFFFF) != 30)
+            if (rc != 0 && (rc & 0xFFFFF) != SCardErrors.SCARD_E_NO_SERVICE && (rc & 0xFFFFF) != SCardErrors.SCARD_E_SERVICE_STOPPED)
             {
                 SCardExecutionErrorService.Verify(rc, "Could not establish smart card context.");
             }

@@ -59,13 +59,13 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
             var readersStrings = this.GetReadersNames();
             foreach (var readerString in readersStrings)
             {
-                ISmartcardReader srt;
+                ISmartcardReader smartcardReader;
                 try
                 {
                     // Creating a reader can throw SCardException, for example when its card has
                     // just been removed. That reader is logged and skipped so the other readers
                     // are still returned.
-                    srt = this.smartcardReaderFactory.Create(readerString);
+                    smartcardReader = this.smartcardReaderFactory.Create(readerString);
                 }
                 catch (SCardException ex)
                 {
@@ -73,7 +73,7 @@ namespace Welvalia.Cryptography.Authentication.Smartcards
                     continue;
                 }
 
-                yield return srt;
+                yield return smartcardReader;
             }
         }
 
