@@ -65,10 +65,10 @@ namespace Welvalia.MCom.MComSculi.Impl.CommunicationSession
 
         private void OnControllerChangeEvent(object sender, Master5ServerEventArgs args)
         {
-            IControllerAgentDevice[] mcomSculiIControllerAgentDevice = PrepareNotifierResult(args);
+            IControllerAgentDevice[] devices = PrepareNotifierResult(args);
             try
             {
-                _controllerAgentEvent.Invoke(mcomSculiIControllerAgentDevice, null);
+                _controllerAgentEvent.Invoke(devices, null);
             }
             catch (Exception e)
             {
@@ -84,16 +84,16 @@ namespace Welvalia.MCom.MComSculi.Impl.CommunicationSession
         {
             // Array length comes from ServerCount, so it must match the number of entries in the
             // Server values or the loop overruns or leaves nulls.
-            var mcomSculiIControllerAgentDevice = new IControllerAgentDevice[args.ServerCount()];
+            var devices = new IControllerAgentDevice[args.ServerCount()];
             int controllerCounter = 0;
             foreach (var mComController in args.Server().Values)
             {
-                var mcomSculiiControllerAgentDevice =
+                var device =
                     new ControllerAgentDevice(mComController);
-                mcomSculiIControllerAgentDevice[controllerCounter] = mcomSculiiControllerAgentDevice;
+                devices[controllerCounter] = device;
                 controllerCounter++;
             }
-            return mcomSculiIControllerAgentDevice;
+            return devices;
         }
     }
 }

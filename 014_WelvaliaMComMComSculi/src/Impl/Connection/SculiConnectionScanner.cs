@@ -287,13 +287,13 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
             if (!_stopScanning)
             {
                 // Up to three addresses are checked (ScanAddress), each on port 5012.
-                IsValidControllerIpAddress(ScanAddress(0, "192.168.0.50"));
+                ProbeControllerAddress(ScanAddress(0, "192.168.0.50"));
                 if (!_stopScanning)
                 {
-                    IsValidControllerIpAddress(ScanAddress(1, "192.168.1.50"));
+                    ProbeControllerAddress(ScanAddress(1, "192.168.1.50"));
                     if (!_stopScanning)
                     {
-                        IsValidControllerIpAddress(ScanAddress(2, "192.168.2.50"));
+                        ProbeControllerAddress(ScanAddress(2, "192.168.2.50"));
                         ClearEvents();
                     }
                     else
@@ -316,7 +316,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         /// Any exception, including from the client callback, is swallowed so the next address is
         /// still tried.
         /// </summary>
-        private void IsValidControllerIpAddress(string ip)
+        private void ProbeControllerAddress(string ip)
         {
             if (ip.Length == 0)
                 return;

@@ -419,7 +419,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                 port.DiscardOutBuffer();
                 port.DiscardInBuffer();
 
-                // SKETTILB-33: Clear controller only with new line
+                // Clear controller only with new line
                 
                 byte[] request1 = Encoding.ASCII.GetBytes("\r");
                 port.Write(request1, 0, request1.Length);
@@ -490,7 +490,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
 
                 Logger.GetInstance().Info(this, "Sending LO to logout from Sps-Protocol on " + baudrate + " bauds.");
 
-                //SKETTILB-33: UEC3 needs esc-character -> "exit\r\x1b\LO\r\"
+                //UEC3 needs esc-character -> "exit\r\x1b\LO\r\"
                 byte[] request = System.Text.Encoding.ASCII.GetBytes("exit\r\x1b"+"LO\r");
                 port.Write(request, 0, request.Length);
 
@@ -843,7 +843,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
         {
             get
             {
-                // SKETTILB-123 The EMT changed the liuid-response which results into an IndexOutOfRangeException. 8. Field (CountOfInstalledMcAxes) empty is interpreted as 0.
+                // The EMT changed the liuid-response which results into an IndexOutOfRangeException. 8. Field (CountOfInstalledMcAxes) empty is interpreted as 0.
                 if (_connectionService.ControllerType == Welvalia.MCom.SpsMonitoring.ControllerType.UEC3)
                 {
                     String[] liuidSplit = _connectionService.Liuid.Split(':');
@@ -861,7 +861,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                         }
                     }
                 }
-                //SKETTILB-145: Sculi and MComWin should return Liuid with floating point ".", because Liuid must be the same in upper and lower layer
+                //Sculi and MComWin should return Liuid with floating point ".", because Liuid must be the same in upper and lower layer
                 return _connectionService.Liuid.Replace(',', '.');
             }
         }
@@ -1000,7 +1000,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Connection
                 }
                 else
                 {
-                    // SKETTILB-156: UEC3-Tryouts for setting access level during starting sculi connection.
+                    // UEC3-Tryouts for setting access level during starting sculi connection.
                     if (ControllerType == SculiControllerType.CtUEC3)
                     {
                         if (task.Exception != null)

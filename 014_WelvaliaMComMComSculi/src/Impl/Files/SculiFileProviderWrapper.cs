@@ -655,9 +655,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
 
         var task = fileService.RetrieveFileContentAsync(controllerPath, cancellationTokenSource.Token, null);
         task.Wait();
-        var tmp = task.Result.Content;
+        var content = task.Result.Content;
         SculiStream fileSculiStream = new SculiStream();
-        fileSculiStream.Write(tmp.GetBuffer(), 0, (int)tmp.Length);
+        fileSculiStream.Write(content.GetBuffer(), 0, (int)content.Length);
           
         return fileSculiStream;
       }
@@ -684,8 +684,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
           task.Wait();
           if (isZipFile == true)
           {
-            var responeContent = Decompress(task.Result.Content.GetBuffer());
-            return responeContent;
+            return Decompress(task.Result.Content.GetBuffer());
           }
           return System.Text.Encoding.ASCII.GetString(task.Result.Content.GetBuffer(), 0, (int)task.Result.Content.Length);
         }
@@ -1046,9 +1045,9 @@ namespace Welvalia.MCom.MComSculi.Impl.Files
         var infoTask = mcomFile.FileInfo;
         infoTask.Wait();
 
-        string star = infoTask.Result.Path.Volume;
+        string volume = infoTask.Result.Path.Volume;
         string[] subpath = infoTask.Result.Path.Folders;
-        string result = star + ":";
+        string result = volume + ":";
         if (subpath != null)
         {
           result = subpath.Aggregate(result, (current, s) => current + ("\\" + s));

@@ -158,8 +158,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
                 // A separate agent serves the one-shot read, so the history agent's subscription
                 // and queues stay as they are.
                 var messageAgent = new MessageAgent(_communicationSession, _language, "");
-                var cMessages = messageAgent.GetCurrentMessages();
-                return cMessages;
+                return messageAgent.GetCurrentMessages();
             }
             catch (Exception e)
             {
@@ -425,8 +424,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
             // this, ReadToEnd would return an empty string.
             content.Content.Position = 0;
             var sr = new StreamReader(content.Content);
-            string myStr = sr.ReadToEnd();
-            tcs.SetResult(myStr);
+            tcs.SetResult(sr.ReadToEnd());
             return tcs.Task;
         }
 
@@ -523,10 +521,10 @@ namespace Welvalia.MCom.MComSculi.Impl.Messages
         /// </summary>
         public void EraseMessageStack()
         {
-            IFileService messageProvider = _communicationSession.GetFileService();
+            IFileService fileService = _communicationSession.GetFileService();
             try
             {
-                Task<int> task = messageProvider.ClearMessageStack();
+                Task<int> task = fileService.ClearMessageStack();
                 task.Wait();
             }
             catch (AggregateException e)

@@ -71,10 +71,10 @@ namespace Welvalia.MCom.MComSculi.Impl.Utility
             CreateMessages(doc, rootNode, contentArray);
             using (StringWriter outStr = new StringWriter())
             {
-                using (XmlWriter xml2 = XmlWriter.Create(outStr))
+                using (XmlWriter xmlWriter = XmlWriter.Create(outStr))
                 {
-                    doc.WriteTo(xml2);
-                    xml2.Flush();
+                    doc.WriteTo(xmlWriter);
+                    xmlWriter.Flush();
                     return outStr.GetStringBuilder().ToString();
                 }
             }

@@ -782,8 +782,7 @@ namespace Welvalia.MCom.MComSculi.Impl.Variable
         /// </summary>
         public Task<string> RetrieveVariableSnapshotAsync(string storeFolderPath, string isoLanguage, string nativeLanguage)
         {
-            Task<string> task = _variableService.RetrieveVariableSnapshotAsync(storeFolderPath, isoLanguage, nativeLanguage, null);
-            return task;
+            return _variableService.RetrieveVariableSnapshotAsync(storeFolderPath, isoLanguage, nativeLanguage, null);
         }
 
         private void PostRetrieveVariableInformation(Task task)
