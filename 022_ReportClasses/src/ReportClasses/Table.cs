@@ -158,13 +158,11 @@ namespace ReportClasses
                 case 1024:
                     return DevExpress.XtraPrinting.TextAlignment.BottomRight;
                 case 2048:
-                    // These three values are cast through unchanged rather than mapped to named
-                    // members.
-                    return (DevExpress.XtraPrinting.TextAlignment)2048;
+                    return DevExpress.XtraPrinting.TextAlignment.TopJustify;
                 case 4096:
-                    return (DevExpress.XtraPrinting.TextAlignment)4096;
+                    return DevExpress.XtraPrinting.TextAlignment.MiddleJustify;
                 case 8192:
-                    return (DevExpress.XtraPrinting.TextAlignment)8192;
+                    return DevExpress.XtraPrinting.TextAlignment.BottomJustify;
                 default:
                     return DevExpress.XtraPrinting.TextAlignment.MiddleLeft;
             }
