@@ -1206,7 +1206,7 @@ int liTUtime = GetPrirerenTime();
 	{
 		int timeToWait = (80 - liTUtime) * 1000;
 		
-		Log(string.Format("Waiting {0} seconds for minimum up-time ({1} seconds)", Convert.ToInt32(timeToWait/1000), 80), true, true);
+		Log(string.Format("Waiting {0} seconds for minimum up-time ({1} seconds)", timeToWait/1000, 80), true, true);
 
 		Thread.Sleep(timeToWait);
 	}

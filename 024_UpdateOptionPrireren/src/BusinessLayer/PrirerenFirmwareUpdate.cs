@@ -302,12 +302,12 @@ namespace UpdateOptionPrireren.BusinessLayer
         /// <summary>
         /// Determines the name of the PrireRen Firmware File from Directpry
         /// </summary>
-        /// <param name="_firmwareDir"></param>
-        private void SetFirmwareFile(string _firmwareDir)
+        /// <param name="firmwareDir"></param>
+        private void SetFirmwareFile(string firmwareDir)
         {
-            if (Directory.Exists(_firmwareDir))
+            if (Directory.Exists(firmwareDir))
             {
-                var di = new DirectoryInfo(_firmwareDir);
+                var di = new DirectoryInfo(firmwareDir);
                 // Files are sorted by creation time, but the order is not used: a file name is
                 // taken only when exactly one file exists.
                 var files = di.GetFiles().OrderBy(p => p.CreationTime).ToArray();
@@ -442,10 +442,10 @@ namespace UpdateOptionPrireren.BusinessLayer
             return false;
         }
 
-        /// <param name="_firmwareFile">Name of the firmware file</param>
-        private void SetFirmwareFileInTargetConfig(string _firmwareFile)
+        /// <param name="firmwareFile">Name of the firmware file</param>
+        private void SetFirmwareFileInTargetConfig(string firmwareFile)
         {
-            if (!string.IsNullOrEmpty(_firmwareFile))
+            if (!string.IsNullOrEmpty(firmwareFile))
             {
                 // dbus-send needs the session bus address, so it is exported in the same shell
                 // before the SetVar call.
@@ -453,7 +453,7 @@ namespace UpdateOptionPrireren.BusinessLayer
 
                 var cmdString = "dbus-send --type=method_call --dest=prireren.main /prireren/main public.settings.SetVar ";
                 cmdString += "string:prireren.shell string:/prireren/shell string:public.test string:\"system.gsm_path_firmware=";
-                cmdString += _prirerenConnection.GetFtpDestDir() + "/\"" + ShellQuote(Path.GetFileName(_firmwareFile));
+                cmdString += _prirerenConnection.GetFtpDestDir() + "/\"" + ShellQuote(Path.GetFileName(firmwareFile));
 
                 _prirerenConnection.SendCommand(cmdString);
             }

@@ -159,11 +159,11 @@ namespace UpdateOptionPrireren.BusinessLayer
             _stopUpdateThread = false;
             _stopInputThread = false;
 
-            Thread th = new Thread(TerminalUpdateThread);
+            Thread updateThread = new Thread(TerminalUpdateThread);
 
             if (String.IsNullOrEmpty(command))
             {
-                Thread th2 = new Thread(TerminalInputThread);
+                Thread inputThread = new Thread(TerminalInputThread);
                 UpdatePrireren.Log(Logging.__("_infoCommunicationSetUp"), false, true);
 
                 _prirerenConnection.SendResponseToTerminal("prireren-options", true);
@@ -181,27 +181,27 @@ namespace UpdateOptionPrireren.BusinessLayer
                 else
                 {
                     UpdatePrireren.Log(str, true, true);
-                    th.Start("some object");
-                    th2.Start("some object");
+                    updateThread.Start("some object");
+                    inputThread.Start("some object");
 
-                    while (!(th2.ThreadState == ThreadState.Stopped || th.ThreadState == ThreadState.Stopped)) ;
+                    while (!(inputThread.ThreadState == ThreadState.Stopped || updateThread.ThreadState == ThreadState.Stopped)) ;
                 }
 
                 UpdatePrireren.Log("\r\n" + Logging.__("_infoExitToMainMenu") + "\r\n", true, true);
                 // Thread.Abort is used because the input thread may be blocked in a console read.
-                th2.Abort();
+                inputThread.Abort();
             }
             else
             {
                 _prirerenConnection.SendResponseToTerminal(command, true);
-                th.Start("some object");
+                updateThread.Start("some object");
 
-                while (!(th.ThreadState == ThreadState.Stopped)) ;
+                while (!(updateThread.ThreadState == ThreadState.Stopped)) ;
             }
 
             _stopUpdateThread = true;
             _stopInputThread = true;
-            th.Abort();
+            updateThread.Abort();
             _prirerenConnection.Close();
         }
 

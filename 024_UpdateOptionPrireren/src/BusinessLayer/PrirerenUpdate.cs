@@ -175,39 +175,39 @@ namespace UpdateOptionPrireren.BusinessLayer
             {
                 if (n["CopyFrom"].InnerText.Contains("LOADER_R"))
                 {
-                    _bootloaderRFilename = (string)n["CopyFrom"].InnerText;
+                    _bootloaderRFilename = n["CopyFrom"].InnerText;
                     isOK_Bootloader = true;
                 }
                 if (n["CopyFrom"].InnerText.Contains("KERNEL_R"))
                 {
-                    _kernelfsRFilename = (string)n["CopyFrom"].InnerText;
+                    _kernelfsRFilename = n["CopyFrom"].InnerText;
                     isOK_KernelFS = true;
                 }
                 if (n["CopyFrom"].InnerText.Contains("ROOTFS_R"))
                 {
-                    _rootfsRFilename = (string)n["CopyFrom"].InnerText;
+                    _rootfsRFilename = n["CopyFrom"].InnerText;
                     isOK_RootFS = true;
                 }
                 if (n["CopyFrom"].InnerText.Contains("APPFS_R"))
                 {
-                    _appfsRFilename = (string)n["CopyFrom"].InnerText;
+                    _appfsRFilename = n["CopyFrom"].InnerText;
                     isOK_AppFS = true;
                 }
                 if (n["CopyFrom"].InnerText.Contains("LOADER_N"))
                 {
-                    _bootloaderNFilename = (string)n["CopyFrom"].InnerText;
+                    _bootloaderNFilename = n["CopyFrom"].InnerText;
                 }
                 if (n["CopyFrom"].InnerText.Contains("KERNEL_N"))
                 {
-                    _kernelfsNFilename = (string)n["CopyFrom"].InnerText;
+                    _kernelfsNFilename = n["CopyFrom"].InnerText;
                 }
                 if (n["CopyFrom"].InnerText.Contains("ROOTFS_N"))
                 {
-                    _rootfsNFilename = (string)n["CopyFrom"].InnerText;
+                    _rootfsNFilename = n["CopyFrom"].InnerText;
                 }
                 if (n["CopyFrom"].InnerText.Contains("APPFS_N"))
                 {
-                    _appfsNFilename = (string)n["CopyFrom"].InnerText;
+                    _appfsNFilename = n["CopyFrom"].InnerText;
                 }
             }
 
@@ -296,7 +296,7 @@ namespace UpdateOptionPrireren.BusinessLayer
             int eraseCounter = 0;
             int maxFileTransferErrors = 10;
             int maxEraseFlashErrors = 10;
-            int maxConnectionTries = 0;
+            int failedVerifyPasses = 0;
             int maxUpdateMainLoop = 10;
             bool succeededFileTransfer = false;
             bool succeededErase = false;
@@ -407,7 +407,7 @@ namespace UpdateOptionPrireren.BusinessLayer
 
             // Outer loop of up to 10 erase-write-verify passes. The erase and write loops inside
             // each allow 10 tries and share eraseCounter, which is reset before each.
-            while ((!succeededFlashUpdate) && (maxConnectionTries < maxEraseFlashErrors)) // MAIN FLASH LOOP
+            while ((!succeededFlashUpdate) && (failedVerifyPasses < maxEraseFlashErrors)) // MAIN FLASH LOOP
             {
                 eraseCounter = 0;
                 while ((!succeededErase) && (eraseCounter < maxUpdateMainLoop))
@@ -473,7 +473,7 @@ namespace UpdateOptionPrireren.BusinessLayer
                     succeededErase = false;
                     succeededFileWrite = false;
                     succeededFlashUpdate = false;
-                    maxConnectionTries++;
+                    failedVerifyPasses++;
                 }
                 else succeededFlashUpdate = true;
             }

@@ -126,10 +126,9 @@ namespace UpdateOptionPrireren.BusinessLayer
             UpdatePrireren.Log(Logging.__("_warningTobyFirmwareUpdate"), true, true);
         }
 
-        private string GetDestFile(string _fipackageName)
+        private string GetDestFile(string packageFileName)
         {
-            var destFile = "system_update.deb";
-            return destFile;
+            return "system_update.deb";
         }
 
         public override bool IsFileNameOK(string fileName)

@@ -163,9 +163,9 @@ namespace UpdateOptionPrireren.BusinessLayer
                     foreach (KeyValuePair<string, string> kvp in _extractedChecksumsDictionary)
                     {
                         string itemVal = string.Empty;
-                        bool bExit = true;
-                        bExit = _calculatedChecksumsDictionary.TryGetValue(kvp.Key, out itemVal);
-                        if (bExit)
+                        bool checksumFound = true;
+                        checksumFound = _calculatedChecksumsDictionary.TryGetValue(kvp.Key, out itemVal);
+                        if (checksumFound)
                         {
                             if (!itemVal.Equals(kvp.Value))
                                 throw new Exception(Logging.__("_errorPackageCorrupt") + kvp.Key);

@@ -159,7 +159,7 @@ namespace UpdateOptionPrireren.CommonTools
         {
             byte[] hashValueByte; //Hash As Byte
             string SHA1Value = string.Empty; //Hash As String
-            string strXX = string.Empty;
+            string hexByte = string.Empty;
 
             SHA1CryptoServiceProvider mySHA1 = new SHA1CryptoServiceProvider();
 
@@ -168,9 +168,9 @@ namespace UpdateOptionPrireren.CommonTools
             for (int i = 0; i < hashValueByte.Length; i++)
             {
                 //transform each byte to its two-digit hexadecimal representation
-                strXX = Convert.ToString(hashValueByte[i], 16);
-                if (strXX.Length == 1) strXX = "0" + strXX;
-                SHA1Value += strXX;
+                hexByte = Convert.ToString(hashValueByte[i], 16);
+                if (hexByte.Length == 1) hexByte = "0" + hexByte;
+                SHA1Value += hexByte;
             }
             return SHA1Value;
         }

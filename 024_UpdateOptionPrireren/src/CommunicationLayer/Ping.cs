@@ -35,8 +35,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
             if (bLog)
             {
                 UpdatePrireren.Log("", logToFileAndStdout: true, addNewLine: true);
-                string tmp = Logging.__("_infoTargetConnection") + (boolRes ? "OK" : Logging.__("_infoFailed")).ToString();
-                UpdatePrireren.Log(tmp, logToFileAndStdout: false, addNewLine: true);
+                UpdatePrireren.Log(Logging.__("_infoTargetConnection") + (boolRes ? "OK" : Logging.__("_infoFailed")), logToFileAndStdout: false, addNewLine: true);
             }
             return boolRes;
         }

@@ -118,13 +118,13 @@ namespace UpdateOptionPrireren.CommunicationLayer
             {
                 //After telnet session establishment, you can receive one of the below as response
                 //Note: If connection rejected you will get response = null.
-                TelnetExpectResponse("prireren login:", (int)timeout);
+                TelnetExpectResponse("prireren login:", timeout);
 
                 UpdatePrireren.Log(Logging.__("_infoLoginReceived"), false, true);
 
                 SendCommand(username);
 
-                TelnetExpectResponse("Password:", (int)timeout);               
+                TelnetExpectResponse("Password:", timeout);               
 
                 SendCommand(password);
 
@@ -133,7 +133,7 @@ namespace UpdateOptionPrireren.CommunicationLayer
                     aux = username + "@prireren:/" + username + " #";
                 }                
 
-                TelnetExpectResponse(aux, (int)timeout);
+                TelnetExpectResponse(aux, timeout);
 
                 UpdatePrireren.Log(Logging.__("_infoLoggedIn"), false, true);
 
