@@ -104,8 +104,7 @@ public class LiuipExpression
     {
         // All terms of both operands are copied into a new instance; neither operand is changed.
         var result = new LiuipExpression(term1.terms[0]);
-        result.terms.Clear();
-        result.terms.AddRange(term1.terms);
+        result.terms.AddRange(term1.terms.GetRange(1, term1.terms.Count - 1));
         result.terms.AddRange(term2.terms);
         return result;
     }

@@ -14,33 +14,10 @@ namespace Welvalia.Identity
         [NullParameterCheckAspect]
         public override void Init([CanBeNull] AstContext context, ParseTreeNode treeNode)
         {
-            this.Expression = new System.Text.RegularExpressions.Regex("^" + StripWrapper(this.AddChild(string.Empty, treeNode.ChildNodes[0]).AsString) + "$");
-        }
-
-        private static string StripWrapper(string text)
-        {
-            if (text.Length >= 2 && text[0] == '{' && text[text.Length - 1] == '}')
-            {
-                text = text.Substring(1, text.Length - 2);
-            }
-
-            if (text.StartsWith("^"))
-            {
-                text = text.Substring(1);
-            }
-
-            int slashes = 0;
-            while (slashes < text.Length - 1 && text[text.Length - 2 - slashes] == '\\')
-            {
-                slashes++;
-            }
-
-            if (text.EndsWith("$") && slashes % 2 == 0)
-            {
-                text = text.Substring(0, text.Length - 1);
-            }
-
-            return text;
+            // Only the enclosing braces are removed; an own "^" or "$" of the pattern is an anchor
+            // again beside the added ones, so it changes nothing.
+            var wrapped = this.AddChild(string.Empty, treeNode.ChildNodes[0]).AsString;
+            this.Expression = new System.Text.RegularExpressions.Regex("^" + wrapped.Substring(1, wrapped.Length - 2) + "$");
         }
 
         [NullParameterCheckAspect]
