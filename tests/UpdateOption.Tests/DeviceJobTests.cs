@@ -104,6 +104,19 @@ namespace UpdateOption.Tests
         }
 
         [Fact]
+        public void A4_Telnet_AnyResponse_GivesTheAnswerOnTheScreen()
+        {
+            StandInDevice.Start("--no-ssh --version 25");
+            var telnet = new UpdateOptionPrireren.CommunicationLayer.Telnet();
+            telnet.EstablishConnection("127.0.0.2", "root", "any", 10);
+
+            telnet.SendCommand("result=$(cat /var/persistent/software-index.dat); echo result=$result");
+
+            Assert.Equal("25", telnet.TelnetGetAnyResponse(5).Trim());
+            telnet.Close();
+        }
+
+        [Fact]
         public void B1_Connect_GivesAddressAndSoftwareVersion_WithoutDiscovery()
         {
             StandInDevice.Start("--secure-boot");

@@ -283,13 +283,13 @@ namespace UpdateOptionPrireren.CommunicationLayer
 
                 DateTime targetTime = DateTime.Now.AddSeconds(timeoutSeconds);
                 UpdatePrireren.Log("...", false, true);
+                result = String.Empty;
                 while (result != null && result.Equals(string.Empty))
                 {
                     if (term.VirtualScreen != null)
                     {
                         Console.WriteLine(term.VirtualScreen.Hardcopy().TrimEnd());
-                        Console.ReadLine();
-                        String regEx = @"*";
+                        String regEx = @".+";
                         result = term.WaitForRegEx(regEx, timeoutSeconds);
 
                         if (result == null)
