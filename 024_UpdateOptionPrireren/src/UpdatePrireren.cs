@@ -335,6 +335,10 @@ namespace UpdateOptionPrireren
 
                 Log(Logging.__("_infoTelnetConnectionEstablished"), true, true);
             }
+            else
+            {
+                return false;
+            }
 
             _updater.SetUserReqInput(_requireInput);
 

@@ -126,6 +126,9 @@ namespace UpdateOption.Tests
             Assert.Null(PrirerenConstants.PrirerenAutoIp);
             Assert.Equal("127.0.0.2", tool.GetIPAddress());
             Assert.Equal(35, tool.GetSoftwareVersion());
+
+            StandInDevice.Stop();
+            Assert.False(tool.IsConnected());
         }
 
         [Fact]
